@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using DeviceInterfaceLib.Constants;
+using DeviceInterfaceLib.Structures;
+
+namespace DeviceInterfaceLib.Messages
+{
+    class GetTrackModeMessage : Message
+    {
+        public GetTrackModeMessage() : this(null) {
+            Initialize(285, 0);
+        }
+
+        public GetTrackModeMessage(byte[] bytes) : base(bytes) { }
+    }
+
+    class GetTrackModeResponse : Message
+    {
+        public GetTrackModeResponse() : this(null) {
+            Initialize(4381, 12);
+        }
+
+        public GetTrackModeResponse(byte[] bytes) : base(bytes) { }
+
+        public TrackingStatus TrackingStatus
+        {
+            get
+            {
+                TrackingStatus array = new TrackingStatus();
+                array.CurrentTrackingMode = (TrackingMode)ToByte(6);
+                array.EnabledTrackingModes    = new List<TrackingMode>();
+                array.SupportedTrackingModes   = new List<TrackingMode>();
+
+                if (this.SizeFromHeader() > 7)
+                {
+                    UInt32 supported_tracking_modes = ToUInt32(7);
+                    UInt32 enabled_tracking_modes = ToUInt32(11);
+                    List<Int32> sizes = new List<Int32>();
+                    List<TrackingMode> bits = parseBitForTrackModes(ToUInt32(15));
+
+                    if ((supported_tracking_modes & 1) != 0){
+                        array.SupportedTrackingModes.Add((TrackingMode)0);
+                    }
+                    if ((supported_tracking_modes & 2) != 0){
+                        array.SupportedTrackingModes.Add((TrackingMode)1);
+                    }
+
+                    if ((supported_tracking_modes & 4) != 0){
+                        array.SupportedTrackingModes.Add((TrackingMode)2);
+                    }
+
+                    if ((enabled_tracking_modes & 1) != 0){
+                        array.EnabledTrackingModes.Add((TrackingMode)0);
+                    }
+
+                    if ((enabled_tracking_modes & 2) != 0){
+                        array.EnabledTrackingModes.Add((TrackingMode)1);
+                    }
+
+                    if ((enabled_tracking_modes & 4) != 0){
+                        array.EnabledTrackingModes.Add((TrackingMode)2);
+                    }
+
+                    for (int i = 19; i < data_.Length; i += 2)
+                        sizes.Add((Int32)ToUInt16(i));
+
+                    for (int i =0; i < bits.Count; ++i)
+                    {
+                        array.TrialStatuses.Add(new TrialStatus(bits[i], sizes[i]));
+                    }
+                }
+                return array;
+
+            }
+        }
+
+        private List<TrackingMode> parseBitForTrackModes(UInt32 bit)
+        {
+            List<TrackingMode> array = new List<TrackingMode>();
+            if((bit & 1) != 0)
+            {
+                array.Add((TrackingMode)0);
+            }
+            if ((bit & 2) != 0)
+            {
+                array.Add((TrackingMode)1);
+            }
+            if ((bit & 4) != 0)
+            {
+                array.Add((TrackingMode)2);
+            }
+            return array;
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using DeviceInterfaceLib.Constants;
+using DeviceInterfaceLib.Structures;
+
+namespace DeviceInterfaceLib.Messages
+{
+    class GetKeyboardModeResponse : Message
+    {
+        private KeyboardModeData keyboardData = new KeyboardModeData();
+        public GetKeyboardModeResponse() : this(null) {
+            Initialize(4637, 2);
+        }
+
+        public GetKeyboardModeResponse(byte[] bytes) : base(bytes)
+        {
+            var length = data_?.Length;
+            if (length >= 8)
+            {
+                keyboardData.IsDataValid = true;
+                if (data_[6] == 0)
+                {
+                    keyboardData.IsKeyboardLocked = false;
+                }
+                else {
+                    keyboardData.IsKeyboardLocked = true;
+                }
+
+                if (data_[7] == 0)
+                {
+                    keyboardData.IsKeyboardLockModeSet = false;
+                }
+                else {
+                    keyboardData.IsKeyboardLockModeSet = true;
+                }
+            }
+        }
+
+        public KeyboardModeData GetKeyboardData() {
+            return keyboardData;
+        }
+    }
+}

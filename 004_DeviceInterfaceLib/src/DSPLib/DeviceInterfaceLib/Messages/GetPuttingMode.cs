@@ -1,0 +1,32 @@
+using DeviceInterfaceLib.Constants;
+
+namespace DeviceInterfaceLib.Messages
+{
+    class GetPuttingModeMessage : Message
+    {
+        public GetPuttingModeMessage() : this(null) {
+            Initialize(274, 0);
+        }
+
+        public GetPuttingModeMessage(byte[] bytes) : base(bytes) { }
+    }
+
+    class GetPuttingModeResponse : Message
+    {
+        public GetPuttingModeResponse() : this(null)
+        {
+            Initialize(4370, 1);
+        }
+
+        public GetPuttingModeResponse(byte[] bytes) : base(bytes) { }
+
+        public bool IsPuttingEnabled {
+            get {
+                return data_[6] == 1;
+            }
+            set {
+                data_[6] = (byte)(value ? 1 : 0);
+            }
+        }
+    }
+}

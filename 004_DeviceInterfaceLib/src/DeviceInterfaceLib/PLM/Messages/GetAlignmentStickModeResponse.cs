@@ -1,0 +1,28 @@
+namespace DeviceInterfaceLib.Messages
+{
+    internal class GetAlignmentStickModeResponse : Message
+    {
+        public GetAlignmentStickModeResponse()
+                : this(null)
+        {
+            Initialize(4375, 1);
+        }
+
+        public GetAlignmentStickModeResponse(byte[] bytes)
+            : base(bytes)
+        {
+        }
+
+        public byte GetData()
+        {
+            byte retVal = 0xf0; // No Response
+
+            if (this.data_?.Length >= 1 + 6)
+            {
+                retVal = this.data_[6];
+            }
+
+            return retVal;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+namespace DeviceInterfaceLib.Messages
+{
+    internal class GetApipaModeResponse : Message
+    {
+        public GetApipaModeResponse()
+                : this(null)
+        {
+            Initialize(4633, 1);
+        }
+
+        public GetApipaModeResponse(byte[] bytes)
+            : base(bytes)
+        {
+        }
+
+        public byte GetData()
+        {
+            byte retVal = 0xf0; // No Response
+
+            if (this.data_?.Length >= 1 + 6)
+            {
+                retVal = this.data_[6];
+            }
+
+            return retVal;
+        }
+    }
+}

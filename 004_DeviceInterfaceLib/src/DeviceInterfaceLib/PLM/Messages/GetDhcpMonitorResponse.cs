@@ -1,0 +1,28 @@
+namespace DeviceInterfaceLib.Messages
+{
+    internal class GetDhcpMonitorResponse : Message
+    {
+        public GetDhcpMonitorResponse()
+                : this(null)
+        {
+            Initialize(4635, 0);
+        }
+
+        public GetDhcpMonitorResponse(byte[] bytes)
+            : base(bytes)
+        {
+        }
+
+        public byte GetData()
+        {
+            byte retVal = 0xf0; // No Response
+
+            if (this.data_?.Length >= 1 + 6)
+            {
+                retVal = this.data_[6];
+            }
+
+            return retVal;
+        }
+    }
+}

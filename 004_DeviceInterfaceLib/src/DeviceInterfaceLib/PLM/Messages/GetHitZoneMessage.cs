@@ -1,0 +1,15 @@
+namespace DeviceInterfaceLib.Messages
+{
+    internal class GetHitZoneMessage : Message
+    {
+        public GetHitZoneMessage()
+                : this(null)
+        {
+            Initialize(518, 0);
+        }
+
+        public GetHitZoneMessage(byte[] bytes)
+            : base(bytes)
+        {}
+    }
+}

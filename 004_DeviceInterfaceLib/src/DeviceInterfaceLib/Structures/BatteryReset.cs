@@ -1,0 +1,18 @@
+using System.Text.Json.Serialization;
+
+namespace DeviceInterfaceLib.Structures
+{
+	public class BatteryReset
+	{
+		public uint status;
+
+		[JsonIgnore]
+		public bool IsDataValid { get; set; }
+
+		public override string ToString()
+		{
+			string Status = status == 1 ? "OK" : "ERROR";
+			return $"Battery Status: {Status}\n";
+		}
+	}
+}

@@ -1,0 +1,34 @@
+namespace DeviceInterfaceLib.Messages
+{
+    class GetWidespinModeMessage : Message
+    {
+        public GetWidespinModeMessage() : this(null)
+        {
+            Initialize((ushort)Constants.MessageType.GET_WIDESPIN_MODE_TEST_ONLY,
+                       0);
+        }
+        public GetWidespinModeMessage(byte[] bytes) : base(bytes)
+        {
+        }
+    }
+
+    class GetWidespinModeResponse : Message
+    {
+        public GetWidespinModeResponse() : this(null)
+        {
+            Initialize((ushort)Constants.MessageType.GET_WIDESPIN_MODE_RESP,
+                       0);
+        }
+
+        public GetWidespinModeResponse(byte[] bytes) : base(bytes)
+        {
+        }
+
+        public byte GetData()
+        {
+            if (data_?.Length >= 7)
+                return data_[6];
+            return 0xF0; //Default to old squarespin 
+        }
+    }
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+
+namespace DeviceInterfaceLib.Constants
+{
+    // List of all Messages and their associated Message ID
+    internal enum MessageType : UInt16
+    {
+
+        INVALID_MSG_ID = 0xFFFF,
+
+        // Devices events
+        // DSP Events
+        STATUS_CHANGED_EVENT_MSG = 1,
+        BALL_LAUNCH_EVENT_MSG,
+        SPIN_EVENT_MSG,
+        CARRY_EVENT_MSG,
+        CLUB_EVENT_MSG,
+
+        // Tiva Events
+        PICTURE_READY_EVENT_MSG = 7,
+        //Mobile Events
+        GCQ_ALIVE_EVENT_MSG = 32,
+        HOST_ALIVE_EVENT_MSG,
+
+        DEVICE_DOCKET_EVENT = 39,
+        NOT_SUPPORTED_EVENT = 40,
+        LOG_EVENT_MSG = 41,
+
+        // Higher Level Events
+        SET_AUTO_SHOT_SAVE_MODE_EVENT = 50,
+        BALL_SHOT_EVENT_MSG = 51,
+        CLUB_SHOT_EVENT_MSG = 52,
+
+        HOST_PUBLIC_KEY_EVENT = 55,
+        DEVICE_PUBLIC_KEY_EVENT = 56,
+        PUBLIC_KEY_EVENT_MSG = 56,
+
+        DEVICE_ASSERTED_EVENT = 62,
+
+        // Requests
+
+        // DSP Requests
+        START_TRACKER_REQ = 0x0100,     // 0
+        STOP_TRACKER_REQ = 0x0101,
+        SET_HANDEDNESS_REQ = 0x0104,    // 4
+        SET_HANDEDNESS_RSP = 0x1104,
+
+        GET_HANDEDNESS_REQ = 0x0105,    // 5
+        GET_HANDEDNESS_RSP = 0x1105,
+
+        SET_CLUB_MODE_REQ = 0x010A,    // 10
+        SET_CLUB_MODE_RSP = 0x110A,
+
+        SAVE_LAST_SHOT_REQ = 0x010D,   // 13
+        SAVE_LAST_SHOT_RSP = 0x110D,
+
+        SET_BOOT_MODE_REQ = 0x010E,     // 14
+        SET_BOOT_MODE_RSP = 0x110E,
+
+        GET_BOOT_MODE_REQ = 0x010F,     // 15
+        GET_BOOT_MODE_RSP = 0x110F,
+
+        GET_CLUB_MODE_REQ = 0x0110,     // 16
+        GET_CLUB_MODE_RSP = 0x1110,
+
+        SET_PUTT_MODE_REQ = 0x0111,     // 17
+        SET_PUTT_MODE_RSP = 0x1111,
+
+        GET_PUTT_MODE_REQ = 0x0112,     // 18
+        GET_PUTT_MODE_RSP = 0x1112,
+
+        SET_WIDE_SPIN_MODE_REQ = 0x0114,    // 20
+        SET_WIDE_SPIN_MODE_RSP = 0x1114,
+
+        GET_WIDE_SPIN_MODE_REQ = 0x0115,    // 21
+        GET_WIDE_SPIN_MODE_RSP = 0x1115,
+
+        SET_ALIGNMENT_STICK_MODE_REQ = 0x0116,  // 22
+        SET_ALIGNMENT_STICK_MODE_RSP = 0x1116,
+
+        GET_ALIGNMENT_STICK_MODE_REQ = 0x0117,  // 23
+        GET_ALIGNMENT_STICK_MODE_RSP = 0x1117,
+
+        GET_LED_CAL_DATA_REQ = 0x0118,  // 24
+        GET_LED_CAL_DATA_RSP = 0x1118,
+
+        SET_SLEEP_MODE_REQ = 0x0119,  // 25
+        SET_SLEEP_MODE_RSP = 0x1119,
+
+        GET_SLEEP_MODE_REQ = 0x011A,  // 26
+        GET_SLEEP_MODE_RSP = 0x111A,
+
+        PING_DSP_REQ = 0x011B,  // 27
+        PING_DSP_RSP = 0x111B,
+
+        SET_TRACK_MODE_REQ = 0x011C,  // 28
+        SET_TRACK_MODE_RSP = 0x111C,
+
+        GET_TRACK_MODE_REQ = 0x011D,  // 29
+        GET_TRACK_MODE_RSP = 0x111D,
+
+        GET_TRACKER_STATUS_REQ = 0x011E,  // 30
+        GET_TRACKER_STATUS_RSP = 0x111E,
+
+
+        // Tiva Requests
+        GET_DEVICE_INFO_REQ = 0x0202,    // 2
+        GET_DEVICE_INFO_RSP = 0x1202,
+
+        GET_VERSION_REQ = 0x0203,    // 3
+        GET_VERSION_RSP = 0x1203,
+
+        RESET_GCQ_REQ = 0x0204,    // 4
+        RESET_GCQ_RSP = 0x1204,
+
+        READ_ALTIMETER_REQ = 0x0210,    // 16
+        READ_ALTIMETER_RSP = 0x1210,
+
+        DH_GCQ_UNLOCK_REQ = 0x0213,
+        DH_GCQ_UNLOCK_RSP = 0x1213,
+
+        NEW_FW_REQ = 0x0214,
+        NEW_FW_RSP = 0x1214,
+
+        DH_GET_DEVICE_SIGNATURE_REQ = 0x0215,
+        DH_GET_DEVICE_SIGNATURE_RSP = 0x1215,
+
+        SET_RADIO_MODE_REQ = 0x0216,
+        SET_RADIO_MODE_RSP = 0x1216,
+
+        GET_RADIO_MODE_REQ = 0x0217,
+        GET_RADIO_MODE_RSP = 0x1217,
+
+        SET_APIPA_MODE_REQ = 0x0218,
+        SET_APIPA_MODE_RSP = 0x1218,
+
+        GET_APIPA_MODE_REQ = 0x0219,
+        GET_APIPA_MODE_RSP = 0x1219,
+
+        SET_DHCP_MONITOR_MODE_REQ = 0x021A,
+        SET_DHCP_MONITOR_MODE_RSP = 0x121A,
+
+        GET_DHCP_MONITOR_MODE_REQ = 0x021B,
+        GET_DHCP_MONITOR_MODE_RSP = 0x121B,
+
+        SET_KEYBOARD_MODE_REQ = 0x021C,
+        SET_KEYBOARD_MODE_RSP = 0x121C,
+
+        GET_KEYBOARD_MODE_REQ = 0x021D,
+        GET_KEYBOARD_MODE_RSP = 0x121D,
+
+        SET_WIFI_CHANNEL_REQ = 0x021E,
+        SET_WIFI_CHANNEL_RSP = 0x121E,
+
+        GET_WIFI_STATUS_REQ = 0x021F,
+        GET_WIFI_STATUS_RSP = 0x121F,
+
+        GET_BALL_PLACEMENT_REQ = 0x0222,
+        GET_BALL_PLACEMENT_RSP = 0x1222,
+
+        SET_EVENT_LOG_MODE_REQ = 0x0223,
+        SET_EVENT_LOG_MODE_RSP = 0x1223,
+
+        GET_EVENT_LOG_MODE_REQ = 0x0224,
+        GET_EVENT_LOG_MODE_RSP = 0x1224,
+
+        GET_ERROR_CODES_REQ = 0x0225,
+        GET_ERROR_CODES_RSP = 0x1225,
+
+        SET_PRINT_LEVEL_REQ = 0x0226,
+        SET_PRINT_LEVEL_RSP = 0x1226,
+
+        GET_PRINT_LEVEL_REQ = 0x0227,
+        GET_PRINT_LEVEL_RSP = 0x1227,
+
+        VARIABLE_PING_REQ = 0x0228,
+        VARIABLE_PING_RSP = 0x1228,
+
+        GET_ACCELEROMETER_DATA_REQ = 0x0229,
+        GET_ACCELEROMETER_DATA_RSP = 0x1229,
+
+        GET_USAGE_DATA_REQ = 0x022A,
+        GET_USAGE_DATA_RSP = 0x122A,
+
+        GET_TEMPERATURE_REQ = 0x022B,
+        GET_TEMPERATURE_RSP = 0x122B,
+
+        GET_LOG_FILE_REQ = 0x022C,
+        GET_LOG_FILE_RSP = 0x122C,
+
+        TAKE_PICTURE_REQ = 0x022D,
+        TAKE_PICTURE_RSP = 0x122D,
+
+        GET_PICTURE_REQ = 0x022E,
+        GET_PICTURE_RSP = 0x122E,
+
+        GET_OPEN_CONNECTIONS_REQ = 0x0232,
+        GET_OPEN_CONNECTIONS_RSP = 0x1232,
+
+        GET_DOCKET_REQ = 0x0233,
+        GET_DOCKET_RSP = 0x1233,
+
+        SET_COMMUNICATION_CONFIG_REQ = 0x0234,
+        SET_COMMUNICATION_CONFIG_RSP = 0x1234,
+
+        CLOUD_KEY_EXCHANGE_REQ = 0x0235,
+        CLOUD_KEY_EXCHANGE_RSP = 0x1235,
+
+        RESET_BATTERY_REQ = 0x0238,
+        RESET_BATTERY_RSP = 0x1238,
+
+        GET_BATTERY_INFO_REQ = 0x0239,
+        GET_BATTERY_INFO_RSP = 0x1239,
+
+        SET_DEVICE_LOCALE_REQ = 0x024D,
+        SET_DEVICE_LOCALE_RSP = 0x124D,
+
+        GET_COMMUNICATION_CONFIG_REQ = 0x024E,
+        GET_COMMUNICATION_CONFIG_RSP = 0x124E
+    }
+}
