@@ -1,6 +1,6 @@
 namespace CloudProxyService.HdtWebStructures
 {
-    public static class CommandTypes
+    public static class Commands
     {
         public const string SaveLastShot = "SaveLastShot";
         public const string SendAllDeviceInfo ="SendAllDeviceInfo";

@@ -1,4 +1,5 @@
 using DeviceInterfaceLib.Networking;
+using DeviceInterfaceLib.Structures;
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -14,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
         const int Len_Hardware = 4;
         public AliveMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.NET_ALIVE, (uint)83);
+            Initialize((int)Constants.MessageType.GCQ_ALIVE_EVENT_MSG, (uint)83);
         }
         public AliveMessage(byte[] bytes) : base(bytes) { }
         #region Methods

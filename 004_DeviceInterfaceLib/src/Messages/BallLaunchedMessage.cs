@@ -13,7 +13,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public BallLaunchedMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.BALL_LAUNCHED, 44);
+            Initialize((int)Constants.MessageType.BALL_LAUNCH_EVENT_MSG, 44);
         }
         public BallLaunchedMessage(byte[] bytes) : base(bytes) { }
         public BallLaunch GetBallLaunch()

@@ -15,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public ClubDataMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.CLUB_DATA, 56);
+            Initialize((int)Constants.MessageType.CLUB_EVENT_MSG, 56);
         }
         public ClubDataMessage(byte[] bytes) : base(bytes) { }
         public ClubData GetClubData()

@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public DHGetDeviceSignatureMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.DIFFIEHELLMAN_GET_SIGNATURE, 16);
+            Initialize((int)Constants.MessageType.DH_GET_DEVICE_SIGNATURE_REQ, 16);
         }
         public DHGetDeviceSignatureMessage(byte[] bytes) : base(bytes) { }
 
@@ -28,7 +28,7 @@ namespace DeviceInterfaceLib.Messages
         {
             byte[] appKey = GetAppKey();
 
-            Initialize((int)TMType.DIFFIEHELLMAN_GET_SIGNATURE, 32);
+            Initialize((int)Constants.MessageType.DH_GET_DEVICE_SIGNATURE_REQ, 32);
             SetAppKey(appKey);
 
             string sessionIdNoDash = String.Empty;

@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         //Max bytes size is 1024
         public DHGetDeviceSignatureResponse() : this((byte[])null)
         {
-            Initialize((int)TMType.DIFFIEHELLMAN_DEVICE_SIGNATURE, 1024);
+            Initialize((int)Constants.MessageType.DH_GET_DEVICE_SIGNATURE_RSP, 1024);
         }
         public DHGetDeviceSignatureResponse(byte[] bytes) : base(bytes) { }
 
@@ -17,7 +17,7 @@ namespace DeviceInterfaceLib.Messages
         {
             int len = signature.Length;
 
-            Initialize((int)TMType.DIFFIEHELLMAN_DEVICE_SIGNATURE, (uint)len);
+            Initialize((int)Constants.MessageType.DH_GET_DEVICE_SIGNATURE_RSP, (uint)len);
             Buffer.BlockCopy(signature, 0, data_, 6, len);
         }
 

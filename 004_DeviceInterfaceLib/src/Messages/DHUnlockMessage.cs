@@ -12,7 +12,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public DHUnlockMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.DIFFIEHELLMAN_UNLOCK, 16);
+            Initialize((int)Constants.MessageType.DH_GCQ_UNLOCK_REQ, 16);
         }
         public DHUnlockMessage(byte[] bytes) : base(bytes) { }
 

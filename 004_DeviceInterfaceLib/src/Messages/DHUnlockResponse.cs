@@ -10,7 +10,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public DHUnlockResponse() : this((byte[])null)
         {
-            Initialize((int)TMType.UNLOCK_RESPONSE, 0);
+            Initialize((int)Constants.MessageType.DH_GCQ_UNLOCK_RSP, 0);
         }
         public DHUnlockResponse(byte[] bytes) : base(bytes) { }
 

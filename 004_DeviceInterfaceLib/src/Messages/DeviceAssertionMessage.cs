@@ -10,7 +10,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public DeviceAssertedMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.DEVICE_ASSERTED, 0);
+            Initialize((int)Constants.MessageType.DEVICE_ASSERTED_EVENT, 0);
         }
         public DeviceAssertedMessage (byte[] bytes) : base(bytes) { }
 

@@ -12,7 +12,7 @@ namespace DeviceInterfaceLib.Messages
         public DeviceDocketMessage() : this((byte[])null)
         {
             // Default length
-            Initialize((int)TMType.DEVICE_DOCKET, 1024);
+            Initialize((int)Constants.MessageType.DEVICE_DOCKET_EVENT, 1024);
         }
         public DeviceDocketMessage(byte[] bytes) : base(bytes) { }
 
@@ -22,7 +22,7 @@ namespace DeviceInterfaceLib.Messages
         /// <param name="docket">The docket to send.</param>
         public void SetDocket(byte[] docket)
         {
-            Initialize((int)TMType.DEVICE_DOCKET, (uint)docket.Length);
+            Initialize((int)Constants.MessageType.DEVICE_DOCKET_EVENT, (uint)docket.Length);
             Buffer.BlockCopy(docket, 0, data_, 6, docket.Length);
         }
     }

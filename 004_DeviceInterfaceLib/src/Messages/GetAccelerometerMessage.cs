@@ -12,7 +12,7 @@ namespace DeviceInterfaceLib.Messages
         bool _useOffset;
         public GetAccelerometerMessage() : this((byte[])null)
         {
-            Initialize((int)TMType.GET_ACCELEROMETER, 1);
+            Initialize((int)Constants.MessageType.GET_ACCELEROMETER_DATA_REQ, 1);
         }
         public GetAccelerometerMessage(byte[] bytes) : base(bytes) { }
         public bool useOffset { get => _useOffset; set { _useOffset = value; data_[Len_Header] = Convert.ToByte(_useOffset); } }

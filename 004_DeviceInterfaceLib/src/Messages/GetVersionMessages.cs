@@ -6,7 +6,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetVersionResponse() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.GET_VERSION_RESP,
+            Initialize((ushort)Constants.MessageType.GET_VERSION_RSP,
                        20);
         }
 

@@ -4,7 +4,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetWidespinModeMessage() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.GET_WIDESPIN_MODE_TEST_ONLY,
+            Initialize((ushort)Constants.MessageType.GET_WIDE_SPIN_MODE_REQ,
                        0);
         }
         public GetWidespinModeMessage(byte[] bytes) : base(bytes)
@@ -16,7 +16,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetWidespinModeResponse() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.GET_WIDESPIN_MODE_RESP,
+            Initialize((ushort)Constants.MessageType.GET_WIDE_SPIN_MODE_RSP,
                        0);
         }
 

@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetWifiStatusMessage() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.GET_WIFI_STATUS,
+            Initialize((ushort)Constants.MessageType.GET_WIFI_STATUS_REQ,
                        0);
         }
         public GetWifiStatusMessage(byte[] bytes) : base(bytes)
@@ -23,7 +23,7 @@ namespace DeviceInterfaceLib.Messages
 
         public GetWifiStatusResponse() : base(null)
         {
-            Initialize((ushort)Constants.MessageType.GET_WIFI_STATUS_RESP,
+            Initialize((ushort)Constants.MessageType.GET_WIFI_STATUS_RSP,
                        0);
         }
 

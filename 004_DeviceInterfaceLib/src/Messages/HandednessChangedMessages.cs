@@ -4,7 +4,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public HandednessChangedMessage() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.HANDEDNESS_CHANGED_EVT,
+            Initialize((ushort)Constants.MessageType.HANDEDNESS_CHANGED_EVENT_MSG,
                        1);
         }
         public HandednessChangedMessage(byte[] bytes) : base(bytes)

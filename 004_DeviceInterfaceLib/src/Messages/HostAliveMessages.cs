@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         {
             if (data_ == null)
             {
-                Initialize((ushort)Constants.MessageType.HOST_ALIVE_MSG_NEW,
+                Initialize((ushort)Constants.MessageType.HOST_ALIVE_EVENT_MSG,
                            7 + 42);
                 string host_name = "PRIBEVIO SDK TEST";
                 for (int i = 6; i < 6 + host_name.Length; ++i)

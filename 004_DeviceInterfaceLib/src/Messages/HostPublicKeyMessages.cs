@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public HostPublicKeyMessage() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.HOST_PUBLIC_KEY,
+            Initialize((ushort)Constants.MessageType.HOST_PUBLIC_KEY_EVENT,
                        128);
         }
         public HostPublicKeyMessage(byte[] bytes) : base(bytes)
@@ -29,7 +29,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public HostPublicKeyResponse() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.HOST_PUBLIC_KEY_RESPONSE,
+            Initialize((ushort)Constants.MessageType.DEVICE_PUBLIC_KEY_EVENT,
                        64);
         }
         public HostPublicKeyResponse(byte[] bytes) : base(bytes)

@@ -10,12 +10,14 @@ namespace DeviceInterfaceLib.Messages
         protected byte[] data_;
 
         // Header Constants
-        public const uint HeaderSize = 6; // (Unitless)
+        public const int HeaderSize = 6; // (Unitless)
         public const int HeaderTypeOffset = 0;
         public const int HeaderTypeSize = 2;
         public const int HeaderSizeOffset = HeaderTypeOffset + HeaderTypeSize;
         public const int HeaderSizeSize = 4;
         public const int DataOffset = HeaderSizeOffset + HeaderSizeSize;
+        public const int PAYLOAD_OFFSET = DataOffset;
+        public const int Len_Header = DataOffset;
 
         // Constants
         public const uint AppKeySize = 16; // 16 bytes
@@ -160,6 +162,21 @@ namespace DeviceInterfaceLib.Messages
         public void SetField(short val, int offset)
         {
             Buffer.BlockCopy(BitConverter.GetBytes(val), 0, this.data_, offset, 2);
+        }
+
+        public void SetString(string val, byte[] dest, int offset, int length)
+        {
+            Buffer.BlockCopy(System.Text.Encoding.UTF8.GetBytes(val), 0, dest, offset, length);
+        }
+
+        public string GetString(int offset, int length)
+        {
+            return System.Text.Encoding.UTF8.GetString(data_, offset, length);
+        }
+
+        public static int Sizeof(Type type)
+        {
+            return System.Runtime.InteropServices.Marshal.SizeOf(type);
         }
 
         public byte[] Data()

@@ -12,7 +12,7 @@ namespace DeviceInterfaceLib.Messages
             uint len = (uint)fileBytes.Length;
 
             uint msg_len = len + sizeof(byte) + sizeof(uint);
-            this.Initialize((ushort)MessageType.NEW_FW, msg_len);
+            this.Initialize((ushort)MessageType.NEW_FW_REQ, msg_len);
 
             int offset = 6;
             this.data_[offset] = (byte)file_type;
@@ -29,7 +29,7 @@ namespace DeviceInterfaceLib.Messages
                 base.ValidateCompatibility(dev);
 
                 // can't update fw through USB-HID!
-                if (dev.ConnectionType == ConnectionType.USB_HID)
+                if (dev.ConnectionType == Networking.ConnectType.USB)
                 {
                     throw new NotSupportedException("Fw Update not supported over USB-HID");
                 }
@@ -41,7 +41,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public NewFwResponse() : this(null)
         {
-            Initialize((ushort)MessageType.NEW_FW_RESP,
+            Initialize((ushort)MessageType.NEW_FW_RSP,
                        7);
         }
         public NewFwResponse(byte[] bytes) : base(bytes)

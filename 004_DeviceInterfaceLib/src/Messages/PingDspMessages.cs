@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public PingDspMessage(byte destination) : this(null)
         {
-            Initialize((ushort)MessageType.PING_DSP,
+            Initialize((ushort)MessageType.PING_DSP_REQ,
                        1);
             data_[6] = destination;
         }
@@ -51,7 +51,7 @@ namespace DeviceInterfaceLib.Messages
         public bool IsSuccess { get; private set; }
         public PingDspResponse() : this(null)
         {
-            Initialize((ushort)MessageType.PING_DSP_RESP, 0);
+            Initialize((ushort)MessageType.PING_DSP_RSP, 0);
         }
 
         ResponseCode m_resp_code = ResponseCode.PARSING_ERROR;

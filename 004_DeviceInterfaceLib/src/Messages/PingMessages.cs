@@ -6,7 +6,7 @@ namespace DeviceInterfaceLib.Messages
 
         public PingMessage() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.PING_MSG,
+            Initialize((ushort)Constants.MessageType.PING_REQ,
                        8);
             int offset = 6;
             this.SetField(1, offset); offset += 4;
@@ -29,7 +29,7 @@ namespace DeviceInterfaceLib.Messages
 
         public PingResponse() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.PING_RESP,
+            Initialize((ushort)Constants.MessageType.PING_RSP,
                        8);
         }
         public PingResponse(byte[] bytes) : base(bytes)

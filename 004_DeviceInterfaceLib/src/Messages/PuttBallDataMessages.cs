@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public PuttBallDataMessage() : this(null)
         {
-            Initialize((ushort)MessageType.PUTT_BALL_DATA_MSG,
+            Initialize((ushort)MessageType.PUTT_BALL_DATA_EVENT_MSG,
                        60);
         }
         public PuttBallDataMessage(byte[] bytes) : base(bytes)

@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public PuttBallLaunchMessage() : this(null)
         {
-            Initialize((ushort)MessageType.PUTT_BALL_LAUNCH_MSG, 4 + 4 + 4 + 4 + 4 + 4 + 4 + 4);
+            Initialize((ushort)MessageType.PUTT_BALL_LAUNCH_EVENT_MSG, 4 + 4 + 4 + 4 + 4 + 4 + 4 + 4);
         }
         public PuttBallLaunchMessage(byte[] bytes) : base(bytes)
         {

@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public PuttDownSwingDataMessage() : this(null)
         {
-            Initialize((ushort)MessageType.PUTT_DOWN_SWING_DATA_MSG,
+            Initialize((ushort)MessageType.PUTT_DOWN_SWING_DATA_EVENT_MSG,
                        4 + 4 + 4 + 4 + 4 + 4 + 
                        4 +         4 + 
                        4 +            4 +

@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public ResetBatteryMessage()
         {
-            Initialize((ushort)MessageType.RST_BATTERY,
+            Initialize((ushort)MessageType.RESET_BATTERY_REQ,
                        0);
         }
 
@@ -20,7 +20,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public ResetBatteryResponse()
         {
-            Initialize((ushort)MessageType.RST_BATTERY_RESP,
+            Initialize((ushort)MessageType.RESET_BATTERY_RSP,
                        4);
         }
 

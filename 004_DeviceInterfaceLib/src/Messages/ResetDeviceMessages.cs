@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public ResetDeviceMessage() : this(null)
         {
-            Initialize((ushort)MessageType.RST_DEVICE,
+            Initialize((ushort)MessageType.RESET_GCQ_REQ,
                        0);
         }
 
@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public ResetDeviceResponse() : this(null)
         {
-            Initialize((ushort)MessageType.RST_DEV_RESP,
+            Initialize((ushort)MessageType.RESET_GCQ_RSP,
                        4);
         }
 

@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SaveLastShotMessage(byte shot_type) : this(null)
         {
-            Initialize((ushort)MessageType.SAVE_LAST_SHOT, sizeof(byte));
+            Initialize((ushort)MessageType.SAVE_LAST_SHOT_REQ, sizeof(byte));
 
             if (shot_type == 1)
                 data_[6] = 1;
@@ -27,7 +27,7 @@ namespace DeviceInterfaceLib.Messages
                 base.ValidateCompatibility(dev);
                 
                 // can't save last shot over USB-HID
-                if (dev.ConnectionType == ConnectionType.USB_HID)
+                if (dev.ConnectionType == Networking.ConnectType.USB)
                 {
                     VersionData firstSupportedVersion = dev.IsHawkDevice() ? FirmwareVersion.latestHawk : FirmwareVersion.latestQuad;
                     string s = string.Format("{0} not supported over USB in FW Version {1}", 
@@ -43,7 +43,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SaveLastShotResponse() : this(null)
         {
-            Initialize((ushort)MessageType.SAVE_LAST_SHOT_RESP,
+            Initialize((ushort)MessageType.SAVE_LAST_SHOT_RSP,
                         sizeof(uint));
         }
 

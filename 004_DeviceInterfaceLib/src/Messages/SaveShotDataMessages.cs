@@ -9,9 +9,9 @@ namespace DeviceInterfaceLib.Messages
         public SaveShotDataMessage(byte shot_type) : this(null)
         {
             if (shot_type == 0)
-                Initialize((ushort)MessageType.SAVE_LAST_SHOT_DATA, MAX_SAVED_SHOT_SIZE);
+                Initialize((ushort)MessageType.BALL_SHOT_EVENT_MSG, MAX_SAVED_SHOT_SIZE);
             else
-                Initialize((ushort)MessageType.SAVE_LAST_SWING_DATA, MAX_SAVED_SHOT_SIZE);
+                Initialize((ushort)MessageType.CLUB_SHOT_EVENT_MSG, MAX_SAVED_SHOT_SIZE);
 
         }
         public SaveShotDataMessage(byte[] bytes) : base(bytes)

@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SetAlignmentStickModeMessage(bool alignmentStickMode) : this(null)
         {
-            Initialize((ushort)MessageType.SET_ALIGNMENT_STICK_MODE,
+            Initialize((ushort)MessageType.SET_ALIGNMENT_STICK_MODE_REQ,
                        1);
             data_[6] = (alignmentStickMode) ? (byte)1 : (byte)0;
         }
@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SetAlignmentStickModeResponse() : this(null)
         {
-            Initialize((ushort)MessageType.SET_ALIGNMENT_STICK_MODE_RESP,
+            Initialize((ushort)MessageType.SET_ALIGNMENT_STICK_MODE_RSP,
                         1);
         }
 

@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SetApipaModeMessage(bool apipaMode) : this(null)
         {
-            Initialize((ushort)MessageType.SET_APIPA_MODE, 1);
+            Initialize((ushort)MessageType.SET_APIPA_MODE_REQ, 1);
             data_[6] = (apipaMode) ? (byte)1 : (byte)0;
         }
 
@@ -20,7 +20,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SetApipaModeResponse() : this(null)
         {
-            Initialize((ushort)MessageType.SET_APIPA_MODE_RESP,
+            Initialize((ushort)MessageType.SET_APIPA_MODE_RSP,
                        sizeof(byte) //Response is 1 byte integer 
                        );
         }

@@ -25,7 +25,7 @@ namespace DeviceInterfaceLib.Messages
                 FirmwareVersion.AssertSupported(dev.Firmware, new VersionData(3, 0, 4, 8), "");
             }
             else if (dev.IsQuadDevice() &&
-                    dev.ConnectionType == ConnectionType.HID)
+                    dev.ConnectionType == Networking.ConnectType.USB)
             {
                 // LED Cal Data is only supported on certain drivers over USB
                 // It is always supported over Ethernet    

@@ -22,7 +22,7 @@ namespace DeviceInterfaceLib.Messages
 
             base.ValidateCompatibility(dev);
 
-            if (dev.ConnectionType == ConnectionType.HID) {
+            if (dev.ConnectionType == Networking.ConnectType.USB) {
                 throw new NotSupportedException("GetPictureMessage not supported over USB-HID");
             }
         }

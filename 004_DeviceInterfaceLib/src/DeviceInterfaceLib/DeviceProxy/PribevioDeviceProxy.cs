@@ -9,7 +9,6 @@ using DeviceInterfaceLib.Constants;
 using DeviceInterfaceLib.Messages;
 using DeviceInterfaceLib.Networking;
 using DeviceInterfaceLib.Structures;
-using DeviceInterfaceLib.Utilities;
 
 namespace DeviceInterfaceLib
 {
@@ -70,9 +69,9 @@ namespace DeviceInterfaceLib
                     case ConnectType.USB:
                         m_connectedDevice = new USBDevice(device);
                         break;
-                    case ConnectType.ApTcp:
-                    case ConnectType.ClientTcp:
-                    case ConnectType.OpTcp:
+                    case ConnectType.Ethernet:
+                    case ConnectType.Wifi:
+                    case ConnectType.WifiDirect:
                         m_connectedDevice = new TCPDevice(device);
                         break;
                     default:

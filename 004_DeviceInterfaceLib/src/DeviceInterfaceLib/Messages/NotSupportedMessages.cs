@@ -4,7 +4,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public NotSupportedMessage() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.NOT_SUPPORTED,
+            Initialize((ushort)Constants.MessageType.NOT_SUPPORTED_EVENT,
                        2);
         }
         public NotSupportedMessage(byte[] bytes) : base(bytes)

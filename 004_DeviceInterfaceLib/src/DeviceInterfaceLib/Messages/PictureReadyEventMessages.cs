@@ -4,7 +4,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public PictureReadyEvent() : this(null)
         {
-            Initialize((ushort)Constants.MessageType.PICTURE_READY_EVT,
+            Initialize((ushort)Constants.MessageType.PICTURE_READY_EVENT_MSG,
                        0);
         }
         public PictureReadyEvent(byte[] bytes) : base(bytes) { }

@@ -29,7 +29,7 @@ namespace DeviceInterfaceLib
 			{
 				Directory.CreateDirectory(commonApplicationData);
 			}
-		    m_file_name = commonApplicationData + @"\HDT" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".log";
+		    m_file_name = System.IO.Path.Combine(commonApplicationData, "HDT" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".log");
 
 		    string version = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).ProductVersion;
 		    string title = Assembly.GetEntryAssembly().GetName().Name;
@@ -119,12 +119,12 @@ namespace DeviceInterfaceLib
 
 		public static async Task WriteFileAsync(string file_name, byte[] log_file)
 		{
-			await File.WriteAllBytesAsync(Path() + "\\" + file_name, log_file);
+			await File.WriteAllBytesAsync(System.IO.Path.Combine(Path(), file_name), log_file);
 		}
 
 		public static string Path()
 		{
-			var logPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + @"\DeviceVendor\HDT\" + LOG_DIR;
+			var logPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DeviceVendor", "HDT", LOG_DIR);
 			return logPath;
 		}
 	}

@@ -33,6 +33,11 @@ namespace CloudProxyService.HdtWebStructures
             Putter = 105,
             None= 200
         }
+        public enum ShotType : byte
+        {
+            BallShot = DeviceInterfaceLib.Constants.MessageConstants.SHOT_TYPE_BALL,
+            ClubShot = DeviceInterfaceLib.Constants.MessageConstants.SHOT_TYPE_CLUB
+        }
 
         public SaveShotData file { get; set; }
         public IList<ProblemsChecked> problems { get; set; } = new List<ProblemsChecked>();

@@ -33,10 +33,10 @@ namespace CloudProxyService.Utilities
                 data.log_file = Encoding.UTF8.GetBytes(combinedLog.ToString());
                 data.file_name = $"{name}_HDT_{DateTime.Now:yyyyMMdd_HHmm}.txt";
                 data.is_valid = true;
-                data.status = ResponseCode.Success;
+                data.status = ResponseCode.OK;
             }catch
             {
-                data.status = ResponseCode.Failed;
+                data.status = ResponseCode.ERROR;
             }
             return data;
         }

@@ -20,13 +20,13 @@ namespace CloudProxyService.Utilities
                 fpga = ver?.FpgaVersion,
                 radio = ver?.RadioVersion,
                 dsp = ver?.DspVersion,
-                ethernetIP = dev?.ConnectionType == DeviceInterfaceLib.Networking.ConnectType.Ethernet ? dev?.Aux1 : "",
+                ethernetIP = dev?.ConnectionType == DeviceInterfaceLib.Networking.ConnectType.Ethernet ? dev?.Aux1 as string : "",
                 wifiIP = wifi?.ip_address,
                 wifiChannel = wifi?.rf_channel ?? (byte)0
             };
         }
 
-        public static HdtWebStructures.Response BuildResponse(Command cmd, DeviceInfo device, object payload, ResponseCode code = ResponseCode.Success)
+        public static HdtWebStructures.Response BuildResponse(Command cmd, DeviceInfo device, object payload, ResponseCode code = ResponseCode.OK)
         {
             return new Response()
             {

@@ -1,6 +1,5 @@
 using DeviceInterfaceLib.Helpers;
 using DeviceInterfaceLib.Structures;
-using DeviceInterfaceLib.Serials;
 using DeviceInterfaceLib.Messages;
 using DeviceInterfaceLib.Constants;
 using System;
@@ -52,7 +51,7 @@ namespace DeviceInterfaceLib.Networking
         private Thread pinger_;
         protected internal volatile bool pingThreadExists_ = false;
         private Task longCmdTask_;
-        private volatile DeviceInterfaceLib.Constants.LogMode logMode_ = LogMode.NONE;
+        private volatile DeviceInterfaceLib.Constants.LogMode logMode_ = LogMode.LOG_MODE_INVALID;
         private DeviceInterfaceLib.Messages.GetDeviceKeyExchangeResponse getDeviceKeyExchangeResponse_;
         private DeviceInterfaceLib.Messages.Message rawResponse_;
         private volatile DeviceInterfaceLib.Messages.UnlockDeviceResponse.AppKeyStatus appKeyStatus_ = DeviceInterfaceLib.Messages.UnlockDeviceResponse.AppKeyStatus.FAILED;

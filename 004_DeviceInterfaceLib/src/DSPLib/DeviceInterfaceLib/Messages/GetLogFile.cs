@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
 
             base.ValidateCompatibility(dev);
 
-            if (dev.ConnectionType == ConnectionType.HID) {
+            if (dev.ConnectionType == Networking.ConnectType.USB) {
                 throw new NotSupportedException("GetLogFileMessage not supported over USB-HID");
             }
         }

@@ -20,7 +20,7 @@ namespace DeviceInterfaceLib.Messages
             base.ValidateCompatibility(dev);
 
             var latest_firmware = dev.IsHawkDevice() ? FirmwareVersion.latestHawk : FirmwareVersion.latestQuad;
-            if (dev.ConnectionType == ConnectionType.HID) {
+            if (dev.ConnectionType == Networking.ConnectType.USB) {
                 var msg = "GetLogModeMessage not supported over USB in FW Version " + dev.Firmware.ToString();
                 FirmwareVersion.AssertUnsupported(dev.Firmware, latest_firmware, msg);
             }

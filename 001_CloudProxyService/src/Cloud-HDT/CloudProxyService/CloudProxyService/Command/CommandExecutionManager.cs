@@ -47,15 +47,15 @@ namespace CloudProxyService
         {
             SaveShotData shot = await SaveShotInternalAsync(ssi.shot_type);
             ssi.file = shot;
-            Response resp = WebStructureBuilder.BuildResponse(null, di, ssi, shot?.status ?? ResponseCode.generic_error);
+            Response resp = WebStructureBuilder.BuildResponse(null, di, ssi, shot?.status ?? ResponseCode.ERROR);
             string payload = JsonSerializer.Serialize(resp);
             HttpResponseMessage retVal = await PostAsync(Commands.SaveLastShot, payload, new CancellationTokenSource().Token);
             if (!retVal.IsSuccessStatusCode)
             {
                 Logger.Error($"Failed to post Last Shot with code {retVal.StatusCode}: {retVal.ReasonPhrase}");
-                return ResponseCode.network_error;
+                return ResponseCode.HTTP_ERROR;
             }
-            return shot?.status ?? ResponseCode.generic_error;
+            return shot?.status ?? ResponseCode.ERROR;
         }
 
         public async Task<ResponseCode> SendLogsUnsolictedAsync(DeviceInfo di)
@@ -65,21 +65,21 @@ namespace CloudProxyService
             ResponseCode retVal = await SendLogFileToServer(logfile, di);
             logfile = await GetLogFileInternalAsync((byte)LogfileType.HdtLogFile, di.Name + di.Serial);
             ResponseCode secondRetVal = await SendLogFileToServer(logfile, di);
-            return retVal == ResponseCode.success ? secondRetVal : retVal;
+            return retVal == ResponseCode.OK ? secondRetVal : retVal;
         }
 
         private async Task<ResponseCode> SendLogFileToServer(LogFileData logfile, DeviceInfo di)
         {
-            Response resp = WebStructureBuilder.BuildResponse(null, di, logfile, logfile?.status ?? ResponseCode.generic_error);
+            Response resp = WebStructureBuilder.BuildResponse(null, di, logfile, logfile?.status ?? ResponseCode.ERROR);
             string payload = JsonSerializer.Serialize(resp);
             HttpResponseMessage retVal = await PostAsync(Commands.SendLogFile, payload, new CancellationTokenSource().Token);
             Logger.LogAndPrintLine("GETLOG: Finished uploading log with status " + retVal.StatusCode.ToString());
             if (!retVal.IsSuccessStatusCode)
             {
                 Logger.Error($"Failed to post Device Log File with code {retVal.StatusCode}: {retVal.ReasonPhrase}");
-                return ResponseCode.network_error;
+                return ResponseCode.HTTP_ERROR;
             }
-            return logfile?.status ?? ResponseCode.generic_error;
+            return logfile?.status ?? ResponseCode.ERROR;
         }
 
         /// <summary>
@@ -117,23 +117,23 @@ namespace CloudProxyService
             catch (ArgumentNullException ex)
             {
                 Logger.Error("Null Server param " + ex.ParamName);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.invalid_param); ;
+                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.INVALID_PARAM); ;
             }
             catch (ArgumentOutOfRangeException ex)
             {
                 Logger.Error("Invalid Server param " + ex.ParamName);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.invalid_param); ;
+                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.INVALID_PARAM); ;
             }
             catch (NotSupportedException ex)
             {
                 Logger.Error("Tried to execute unsupported message: " + ex.Message);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.not_supported); ;
+                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.NOT_SUPPORTED); ;
             }
             catch (OperationCanceledException) { }
             catch (Exception ex)
             {
                 Logger.Error("ExecuteCommandAsync(" + cmd?.name +"): " + ex.Message);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.failure); ;
+                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.ERROR); ;
             }
 
             if(resp != null)
@@ -174,7 +174,7 @@ namespace CloudProxyService
                 VersionData version = m_device_proxy.GetVersionInfo();
                 WifiStatusData wifi = m_device_proxy.GetWifiStatus();
                 AllDeviceInfo combined = WebStructureBuilder.BuildAllDeviceInfo(device, version, wifi);
-                return WebStructureBuilder.BuildResponse(cmd, device, combined, ResponseCode.success);
+                return WebStructureBuilder.BuildResponse(cmd, device, combined, ResponseCode.OK);
             });
         }
 
@@ -184,7 +184,7 @@ namespace CloudProxyService
             {
                 m_device_proxy.ResetGcq();
                 m_device_proxy.Disconnect();
-                return WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.success);
+                return WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.OK);
             });
         }
 
@@ -193,7 +193,7 @@ namespace CloudProxyService
             return await Task.Run(() =>
             {
                 TrackingStatus track_status = m_device_proxy.GetTrackMode();
-                return WebStructureBuilder.BuildResponse(cmd, dev, track_status, ResponseCode.success);
+                return WebStructureBuilder.BuildResponse(cmd, dev, track_status, ResponseCode.OK);
             });
         }
 
@@ -210,7 +210,7 @@ namespace CloudProxyService
         {
             return await Task.Run(() => {
                 DeviceDocketData docket = m_device_proxy.GetDocket();
-                ResponseCode resp_code = docket?.isValid == true ? ResponseCode.success : ResponseCode.failure;
+                ResponseCode resp_code = docket?.isValid == true ? ResponseCode.OK : ResponseCode.ERROR;
                 return WebStructureBuilder.BuildResponse(arg1, arg2, docket, resp_code);
             });
         }
@@ -223,7 +223,7 @@ namespace CloudProxyService
                 AltimeterData alt = m_device_proxy.GetAltData();
                 int temp = m_device_proxy.GetTemperature();
                 EnvironmentalData environmentalData = new EnvironmentalData() { accelerometer = accel, altimeter = alt, temperature = temp };
-                var respCode = (arg2.IsHawkDevice() || accel.IsDataValid) && alt.IsDataValid && temp != int.MinValue ? ResponseCode.success : ResponseCode.failure;
+                var respCode = (arg2.IsHawkDevice() || accel.IsDataValid) && alt.IsDataValid && temp != int.MinValue ? ResponseCode.OK : ResponseCode.ERROR;
                 return WebStructureBuilder.BuildResponse(arg1, arg2, environmentalData, respCode);
             });
         }
@@ -253,7 +253,7 @@ namespace CloudProxyService
 
         private async Task<SaveShotData> SaveShotInternalAsync(byte shotType)
         {
-            LogMode oldMode = LogMode.LogOff;
+            LogMode oldMode = LogMode.LOG_MODE_DISABLED;
             try { oldMode = m_device_proxy.EnsureLogDisabled(); }
             catch (Exception ex)
             {
@@ -270,7 +270,7 @@ namespace CloudProxyService
             SendShotInfo full_data = new SendShotInfo();
             full_data.shot_type = CommandParamParser.GetShotType(cmd);
             full_data.file = await SaveShotInternalAsync(full_data.shot_type);            
-            ResponseCode resp_code = full_data.file?.status ?? ResponseCode.failure;
+            ResponseCode resp_code = full_data.file?.status ?? ResponseCode.ERROR;
             full_data.comments = "Requested By PRIBEVIO Office Server";            
             return WebStructureBuilder.BuildResponse(cmd, dev, full_data, resp_code);
         }
@@ -279,7 +279,7 @@ namespace CloudProxyService
             return await Task.Run(() =>
             {
                 ErrorCodesData error_codes = m_device_proxy.GetErrorCodes();
-                ResponseCode resp_code = error_codes == null ? ResponseCode.failure : ResponseCode.success;
+                ResponseCode resp_code = error_codes == null ? ResponseCode.ERROR : ResponseCode.OK;
                 return WebStructureBuilder.BuildResponse(cmd, dev, error_codes, resp_code);
             });
         }
@@ -289,7 +289,7 @@ namespace CloudProxyService
             TakePictureParametersHawk parms = new TakePictureParametersHawk();
             parms.CamParams.Add(CommandParamParser.ParseSendPicParams(cmd));
             var pics = await m_device_proxy.GetPictureAsync(parms);
-            ResponseCode resp_code = pics.Count > 0 ? ResponseCode.generic_error : ResponseCode.no_data_yet;
+            ResponseCode resp_code = pics.Count > 0 ? ResponseCode.ERROR : ResponseCode.NO_DATA_YET;
             PictureData pic = null;
             foreach (var p in pics)
             {
@@ -298,7 +298,7 @@ namespace CloudProxyService
             if (pic != null)
             {
                 pic.PictureDataTransformBmp();
-                resp_code = pic.status == PictureData.PicStatus.Success ? ResponseCode.success : ResponseCode.failure;
+                resp_code = pic.status == PictureData.PicStatus.GET_PICTURE_OK ? ResponseCode.OK : ResponseCode.ERROR;
             }
             return WebStructureBuilder.BuildResponse(cmd, dev, pic, resp_code);
         }
@@ -308,7 +308,7 @@ namespace CloudProxyService
             return await Task.Run(() =>
             {
                 ConsoleArgProcessor argProcessor = new ConsoleArgProcessor(CommandParamParser.GetTerminalCmdArgs(cmd), m_device_proxy, false);
-                ResponseCode responseCode = argProcessor.ProcessArgs(out string consoleOut, false) ? ResponseCode.success : ResponseCode.failure;
+                ResponseCode responseCode = argProcessor.ProcessArgs(out string consoleOut, false) ? ResponseCode.OK : ResponseCode.ERROR;
                 TerminalResponse resp = new TerminalResponse() { terminalResponse = consoleOut };
                 return WebStructureBuilder.BuildResponse(cmd, dev, resp, responseCode);
             });

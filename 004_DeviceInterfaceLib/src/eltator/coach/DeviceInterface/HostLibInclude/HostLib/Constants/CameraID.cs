@@ -18,6 +18,10 @@ namespace DeviceInterfaceLib.Constants
         [EnumMemberAttribute(Value = "Right Outboard")]
         RightOutboard,
         Fetch,
+        Ball1,
+        Ball2,
+        Club1,
+        Club2,
     }
 
 }

@@ -39,7 +39,10 @@ namespace DeviceInterfaceLib.Constants
 
         //GET_FILE_RESPONSE
         NO_FILE = 15,
-        UNABLE_TO_OPEN_FILE_FOR_READ = 16
+        UNABLE_TO_OPEN_FILE_FOR_READ = 16,
+
+        NOT_SUPPORTED = 17,
+        NO_DATA_YET = 18
     };
 
     public enum LogMode
@@ -49,6 +52,18 @@ namespace DeviceInterfaceLib.Constants
         LOG_MODE_DISABLED = 1,
         LOG_MODE_ERROR_ONLY = 2,
         LOG_MODE_ALL = 3
+    }
+
+    public enum LogfileType : byte
+    {
+        HdtLogFile = 0,
+        ScanLogFile = MessageConstants.SPECIAL_LOG_FILE
+    }
+
+    public static class Constants
+    {
+        public const int cameraMaxWidth = 2592;
+        public const int cameraMaxHeight = 2048;
     }
 
 }

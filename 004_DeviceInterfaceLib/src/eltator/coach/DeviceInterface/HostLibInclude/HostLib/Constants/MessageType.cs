@@ -37,6 +37,10 @@ namespace DeviceInterfaceLib.Constants
         PUBLIC_KEY_EVENT_MSG = 56,
 
         DEVICE_ASSERTED_EVENT = 62,
+        HANDEDNESS_CHANGED_EVENT_MSG = 63,
+        PUTT_BALL_LAUNCH_EVENT_MSG = 64,
+        PUTT_BALL_DATA_EVENT_MSG = 65,
+        PUTT_DOWN_SWING_DATA_EVENT_MSG = 66,
 
         // Requests
 
@@ -105,6 +109,9 @@ namespace DeviceInterfaceLib.Constants
 
 
         // Tiva Requests
+        PING_REQ = 0x0201,
+        PING_RSP = 0x1201,
+
         GET_DEVICE_INFO_REQ = 0x0202,    // 2
         GET_DEVICE_INFO_RSP = 0x1202,
 
@@ -116,6 +123,8 @@ namespace DeviceInterfaceLib.Constants
 
         READ_ALTIMETER_REQ = 0x0210,    // 16
         READ_ALTIMETER_RSP = 0x1210,
+
+        GCQ_UNLOCK_RSP = 0x1211,
 
         DH_GCQ_UNLOCK_REQ = 0x0213,
         DH_GCQ_UNLOCK_RSP = 0x1213,

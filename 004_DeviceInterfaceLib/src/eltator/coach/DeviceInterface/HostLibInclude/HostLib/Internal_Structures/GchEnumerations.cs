@@ -57,7 +57,11 @@ namespace DeviceInterfaceLib.Structures
         LeftOutboard = 1 << 2,
         RightInboard = 1 << 3,
         RightArea = 1 << 4,
-        RightOutboard = 1 << 5
+        RightOutboard = 1 << 5,
+        Brd1Led1_HighAmp = 1 << 6,
+        Brd2Led1_HighAmp = 1 << 7,
+        Brd3Led2_HighAmp = LeftInboard | Brd1Led1_HighAmp,
+        Brd4Led2_HighAmp = LeftInboard | Brd2Led1_HighAmp
     };
 
     public enum TrackingMode: byte

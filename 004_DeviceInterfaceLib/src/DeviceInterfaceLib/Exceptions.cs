@@ -1,0 +1,11 @@
+using System;
+
+namespace DeviceInterfaceLib.Exceptions
+{
+    public class NotConnectedException : Exception
+    {
+        public NotConnectedException() : base("Device is not connected")
+        {
+        }
+    }
+}
