@@ -189,7 +189,7 @@ namespace HDTGUI
                     string modelImg = "";
                     string connType = "";
 
-                    if (device.ConnectionType == ConnectType.Eth)
+                    if (device.ConnectionType == ConnectType.Ethernet)
                     {
                         connImg = "/Assets/ethernet-icon-3x.png";
                         connType = "Eth";
@@ -254,11 +254,11 @@ namespace HDTGUI
             var clubComboBox = this.FindName("ClubComboBox") as ComboBox;
             var clubRefreshItems = new SendShotInfo.Club[] {
                 SendShotInfo.Club.Driver,
-                SendShotInfo.Club.ThreeWood,
-                SendShotInfo.Club.FiveWood,
-                SendShotInfo.Club.SevenWood,
-                SendShotInfo.Club.FiveIron,
-                SendShotInfo.Club.SevenIron
+                SendShotInfo.Club.Wood,
+                SendShotInfo.Club.Hybrid,
+                SendShotInfo.Club.Iron,
+                SendShotInfo.Club.Wedge,
+                SendShotInfo.Club.Putter
             };
             foreach (var club in clubRefreshItems)
             {
@@ -505,7 +505,7 @@ namespace HDTGUI
                 currentContainer.ContentText = vs.GetEnumMemberAttrValue();
                 switch (vs)
                 {
-                    case DeviceValidationStatus.Validated:
+                    case DeviceValidationStatus.Successful:
                         visuals.SetDiagnosticTextColor(BlockColors.BlockColorActive, currentContainer);
                         break;
                     case default(DeviceValidationStatus):
@@ -591,43 +591,43 @@ namespace HDTGUI
                 switch (box.Name)
                 {
                     case "CB_Ball_Launch":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Ball_Launch);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.BallLaunch);
                         break;
                     case "CB_Ball_Speed":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Ball_Speed);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.BallSpeed);
                         break;
                     case "CB_Ball_Spin":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Ball_Spin);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.BallSpin);
                         break;
                     case "CB_Ball_Elevation":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Ball_Elevation);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.BallElevation);
                         break;
                     case "CB_Ball_Azimuth":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Ball_Azimuth);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.BallAzimuth);
                         break;
                     case "CB_Ball_Other":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Ball_Other);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.BallOther);
                         break;
                     case "CB_Club_Data":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_Data);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubData);
                         break;
                     case "CB_Club_Speed":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_Speed);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubSpeed);
                         break;
                     case "CB_Club_Path":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_Swing_Path);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubPath);
                         break;
                     case "CB_Club_AoA":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_AoA);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubAoA);
                         break;
                     case "CB_Club_LoftLie":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_LoftLie);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubLoftLie);
                         break;
                     case "CB_Club_Face":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_Face);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubFace);
                         break;
                     case "CB_Club_Other":
-                        problemsChecked.Add(SendShotInfo.ProblemsChecked.Club_Other);
+                        problemsChecked.Add(SendShotInfo.ProblemsChecked.ClubOther);
                         break;
                     default:
                         throw new Exception("Someone updated the UI but not the Code!");
@@ -775,7 +775,7 @@ namespace HDTGUI
         // Called after sending the shot
         private void OnSendShotComplete(Task<ResponseCode> sender)
         {
-            ResponseCode resp = ResponseCode.Failure;
+            ResponseCode resp = ResponseCode.ERROR;
             string failureMsg = "In OnSendShotComplete: Unknown Error Ocurred";
 
             try
@@ -784,16 +784,16 @@ namespace HDTGUI
 
                 switch (resp)
                 {
-                    case ResponseCode.TimedOut:
+                    case ResponseCode.ACTION_TIMED_OUT:
                         failureMsg = "Save Shot timed out.";
                         break;
-                    case ResponseCode.IllegalByCompatibility:
+                    case ResponseCode.NOT_SUPPORTED:
                         failureMsg = selectedDevice.ConnectionType == ConnectType.USB ? "Shot Saving not supported over USB, try Ethernet" : "Shot Saving not supported on this Firmware";
                         break;
-                    case ResponseCode.Failure:
+                    case ResponseCode.ERROR:
                         failureMsg = "Error saving shot - check logs for details";
                         break;
-                    case ResponseCode.HTTPPostFailure:
+                    case ResponseCode.HTTP_ERROR:
                         failureMsg = "Error posting the shot to the Internet";
                         break;
                     default:
@@ -809,7 +809,7 @@ namespace HDTGUI
 
             RemoveSpinner();
             
-            if (resp == ResponseCode.Success)
+            if (resp == ResponseCode.OK)
             {
                 SafeAdvanceVisualState(State.Step4_Success);
                 SendButton.Dispatcher.Invoke(() =>
@@ -912,7 +912,7 @@ namespace HDTGUI
                 // Return to state before sending a log
                 SafeAdvanceVisualState(this.getLogLastState);
 
-                if (sender.Result == ResponseCode.Success)
+                if (sender.Result == ResponseCode.OK)
                 {
                     this.ShowSuccess("Sent Log Successfully");
                 }

@@ -219,7 +219,7 @@ namespace CloudProxyService
         {
             return await Task.Run(() =>
             {
-                AccelerometerData accel = m_device_proxy.GetAccelData(false);
+                AccelerometerData accel = arg2.IsHawkDevice() ? new AccelerometerData() : m_device_proxy.GetAccelData(false);
                 AltimeterData alt = m_device_proxy.GetAltData();
                 int temp = m_device_proxy.GetTemperature();
                 EnvironmentalData environmentalData = new EnvironmentalData() { accelerometer = accel, altimeter = alt, temperature = temp };

@@ -1,0 +1,6 @@
+namespace HDTGUI
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}
