@@ -146,7 +146,7 @@ namespace HDTConsole
             {
                 return false;
             }
-            foreach (var property in result.GetType().GetProperties())
+            foreach (var property in result.GetType().GetProperties().Where(p => p.GetIndexParameters().Length == 0))
             {
                 object value = property.GetValue(result);
                 if (value is ResponseCode code && code != ResponseCode.OK
@@ -281,7 +281,7 @@ namespace HDTConsole
             LogMode oldMode = proxy_.EnsureLogDisabled();
             LogFileData log = proxy_.GetLogFileAsync(file).Result;
             proxy_.RestoreLogMode(oldMode);
-            return log.is_valid ? $"{log.file_name}: {log.log_file.Length} bytes{Save(log.file_name, log.log_file)}" : log.status.ToString();
+            return log.is_valid ? $"{log.file_name}: {log.log_file.Length} bytes{Save(log.file_name, log.log_file)}" : (object)log.status;
         }
 
         private object SaveShot()

@@ -1087,7 +1087,7 @@ namespace DeviceInterfaceLib.Networking
                             Logger.LogAndPrintLine("DEVICE: Device failed to reconnect: " + Serial + " - " + ConnectionType.ToString());
                             break;
                         }
-                        else if (Refresh() && Connect())
+                        else if (!closing_ && Refresh() && Connect())
                         {
                             numPingErrors = 0;
                             numMillisecsUntilPing = pingMillisecs_;

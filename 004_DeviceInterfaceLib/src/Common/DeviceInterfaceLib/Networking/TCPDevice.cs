@@ -77,10 +77,10 @@ namespace DeviceInterfaceLib.Networking
 
         private void ReadLoop(object client)
         {
-            var stream = ((TcpClient)client).GetStream();
             var buffer = new byte[64 * 1024];
             try
             {
+                var stream = ((TcpClient)client).GetStream();
                 int read;
                 while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
                 {

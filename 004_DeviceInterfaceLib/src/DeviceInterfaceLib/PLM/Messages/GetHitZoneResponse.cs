@@ -15,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
         public GetHitZoneResponse(byte[] bytes)
             : base(bytes)
         {
-            uint expectedSize = new GetHitZoneResponse().SizeFromHeader() + PAYLOAD_OFFSET;
+            uint expectedSize = 60 + PAYLOAD_OFFSET;
 
             zoneData_ = new HitZoneData();
             zoneData_.BallOnlyZonePoints = new System.Collections.Generic.List<HitZoneData.PixelPoint>();
