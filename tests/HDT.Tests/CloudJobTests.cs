@@ -111,6 +111,15 @@ namespace HDT.Tests
         }
 
         [Fact]
+        public void AShotTheDeviceDoesNotSaveIsPostedAsAnError()
+        {
+            device_.Unanswered.Add((ushort)MessageType.SAVE_LAST_SHOT_REQ);
+
+            Assert.Equal(ResponseCode.ERROR, proxy_.SendShot(new SendShotInfo()).Result);
+            Assert.Equal((int)ResponseCode.ERROR, NextPost("SaveLastShot").GetProperty("responseCode").GetInt32());
+        }
+
+        [Fact]
         public void GivesTheWindowsDiagnostics()
         {
             var token = CancellationToken.None;

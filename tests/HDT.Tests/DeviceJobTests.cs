@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using DeviceInterfaceLib;
 using DeviceInterfaceLib.Constants;
+using DeviceInterfaceLib.Networking;
 using DeviceInterfaceLib.Structures;
 using Xunit;
 
@@ -169,6 +171,17 @@ namespace HDT.Tests
             Assert.Equal("OK", f.Run($"firmware {file} dsp"));
             Assert.Equal((5000, (byte)FirmwareFileTypes.FILE_TYPE_DSP_FW), (f.Device.LastFirmwareLength, f.Device.LastFirmwareType));
             Assert.Equal(ResponseCode.INVALID_PARAM, f.Proxy.SendNewFwFile(new byte[0], FirmwareFileTypes.FILE_TYPE_TIVA_FW, 1));
+        }
+
+        [Fact]
+        public void FirmwareOverUsbGoesThroughMtpWhichFindsNoDevice()
+        {
+            var proxy = new PribevioDeviceProxy();
+            var usbDevice = new USBDevice(new DeviceInfo { Model = "GCH100", ConnectionType = ConnectType.USB });
+            typeof(PribevioDeviceProxy).GetField("m_connectedDevice", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(proxy, usbDevice);
+
+            Assert.Equal(ResponseCode.ERROR, proxy.SendNewFwFile(new byte[10], FirmwareFileTypes.FILE_TYPE_TIVA_FW, 1));
+            Assert.False(proxy.IsDeviceConnected());
         }
 
         [Fact]

@@ -260,7 +260,7 @@ namespace CloudProxyService
                 Logger.LogLine("Exception getting log mode in preparation for shot saving. Ignoring the error and attempting anyways. Error Message: " + ex.Message);
             }
             SaveShotData retVal = await m_device_proxy.SaveLastShotAsync(shotType);
-            await Logger.WriteFileAsync($"{DateTimeOffset.Now.ToString("ddHHmmss")}{retVal.fileExt}", retVal.data);
+            if (retVal.data != null) { await Logger.WriteFileAsync($"{DateTimeOffset.Now.ToString("ddHHmmss")}{retVal.fileExt}", retVal.data); }
             m_device_proxy.RestoreLogMode(oldMode);
             return retVal;
         }
