@@ -46,7 +46,7 @@ namespace HDTGUI
                 {
                     string look = n < step ? "Success" : n > step ? "" : value.ToString().Substring(6);
                     Brush brush = look == "Error" ? BlockColors.BlockColorError : look == "" ? BlockColors.BorderColorDefault : BlockColors.BlockColorActive;
-                    labels[n - 1].Text = $"Step {n} {look}";
+                    labels[n - 1].ContentText = $"Step {n} {look}";
                     labels[n - 1].Foreground = brush;
                     borders[n - 1].BorderBrush = brush;
                     borders[n - 1].BorderThickness = new Thickness(2);
