@@ -237,7 +237,11 @@ namespace DeviceStandIn
                 case 0x0100:
                 case 0x0101: TrackerStarted = id == 0x0100; Send(c, rsp, Array.Empty<byte>()); break;
                 case 0x022D:
-                    PictureParams = JsonSerializer.Deserialize<TakePictureParametersHawk>(p);
+                    PictureParams = Model != "FF100" ? JsonSerializer.Deserialize<TakePictureParametersHawk>(p) : new TakePictureParametersHawk
+                    {
+                        CamParams = JsonSerializer.Deserialize<TakePictureParameters>(p).CamParams
+                            .Select(x => new CameraParametersHawk { CameraID = x.CameraID, FullFrame = x.FullFrame, Window = x.Window }).ToList()
+                    };
                     FetchIndex = 0;
                     Send(c, (ushort)MessageType.PICTURE_READY_EVENT_MSG, Array.Empty<byte>());
                     break;

@@ -1,5 +1,5 @@
 // STAND-IN for the GCHawk launch monitor (GCH100), which cannot be had here: the console program around HawkStandIn.
-// DeviceStandIn [--port N] [--model GCH100] [--firmware a.b.c.d] [--log FILE]; stdin: "assert CODE TEXT", "drop", "quit".
+// DeviceStandIn [--port N] [--model GCH100] [--serial H1234567] [--firmware a.b.c.d] [--log FILE]; stdin: "assert CODE TEXT", "drop", "quit".
 namespace DeviceStandIn
 {
     public static class Program
@@ -11,7 +11,7 @@ namespace DeviceStandIn
             {
                 if (!args[i].StartsWith("--") || i + 1 >= args.Length)
                 {
-                    Console.Error.WriteLine("usage: DeviceStandIn [--port N] [--model GCH100] [--firmware a.b.c.d] [--log FILE]");
+                    Console.Error.WriteLine("usage: DeviceStandIn [--port N] [--model GCH100] [--serial H1234567] [--firmware a.b.c.d] [--log FILE]");
                     return 2;
                 }
                 options[args[i][2..]] = args[++i];
@@ -19,6 +19,7 @@ namespace DeviceStandIn
             string logFile = options.GetValueOrDefault("log");
             var device = new HawkStandIn(options.GetValueOrDefault("model", "GCH100"), options.GetValueOrDefault("firmware", "3.0.5.0"),
                 logFile == null ? null : File.ReadAllText(logFile));
+            device.Serial = options.GetValueOrDefault("serial", device.Serial);
             device.Log = Console.WriteLine;
             int port = device.Start(int.Parse(options.GetValueOrDefault("port", "0")));
             Console.WriteLine($"Hawk stand-in listening on 127.0.0.1:{port}");

@@ -163,6 +163,13 @@ namespace HDT.Tests
         }
 
         [Fact]
+        public void TakesAFalconPictureOfTheWindowAsked()
+        {
+            using var f = new DeviceFixture("FF100");
+            Assert.Matches("_LeftInboard.BMP: 40x20, GET_PICTURE_OK$", f.Run("picture 1 40 20"));
+        }
+
+        [Fact]
         public void UpgradesFirmwareOverTcp()
         {
             using var f = new DeviceFixture();

@@ -313,7 +313,10 @@ namespace HDTConsole
                 cam.Window.Width = Math.Min(IntArg(2), Constants.cameraMaxWidth);
                 cam.Window.Height = Math.Min(IntArg(3), Constants.cameraMaxHeight);
             }
-            var pictures = proxy_.GetPictureAsync(picParams).Result;
+            var pictures = proxy_.DeviceInfo.Model == "FF100"
+                ? proxy_.GetPictureAsync(new TakePictureParameters { CamParams = { new CameraParameters { CameraID = cam.CameraID, Window = cam.Window,
+                    Exposure = new Exposure { Time = cam.Exposure, Delay = cam.ExposureDelay } } } }).Result
+                : proxy_.GetPictureAsync(picParams).Result;
             return pictures.Select(p =>
             {
                 p.PictureDataTransformBmp();
