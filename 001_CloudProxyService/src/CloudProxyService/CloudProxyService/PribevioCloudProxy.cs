@@ -128,7 +128,8 @@ namespace CloudProxyService
 
         public async Task<IPStatus> GetInternetStatusAsync(CancellationToken token)
         {
-            PingReply reply = await new Ping().SendPingAsync(PribevioApiDefinitions.PribevioDomainName).WithWaitCancellation(token);
+            using var ping = new Ping();
+            PingReply reply = await ping.SendPingAsync(PribevioApiDefinitions.PribevioDomainName).WithWaitCancellation(token);
             return reply.Status;
         }
 

@@ -245,8 +245,14 @@ namespace CloudProxyService
             else
             {
                 LogMode oldMode = m_device_proxy.EnsureLogDisabled();
-                retVal = await m_device_proxy.GetLogFileAsync(file_to_get);
-                m_device_proxy.RestoreLogMode(oldMode);
+                try
+                {
+                    retVal = await m_device_proxy.GetLogFileAsync(file_to_get);
+                }
+                finally
+                {
+                    m_device_proxy.RestoreLogMode(oldMode);
+                }
             }
             return retVal;
         }
@@ -259,9 +265,16 @@ namespace CloudProxyService
             {
                 Logger.LogLine("Exception getting log mode in preparation for shot saving. Ignoring the error and attempting anyways. Error Message: " + ex.Message);
             }
-            SaveShotData retVal = await m_device_proxy.SaveLastShotAsync(shotType);
-            if (retVal.data != null) { await Logger.WriteFileAsync($"{DateTimeOffset.Now.ToString("ddHHmmss")}{retVal.fileExt}", retVal.data); }
-            m_device_proxy.RestoreLogMode(oldMode);
+            SaveShotData retVal;
+            try
+            {
+                retVal = await m_device_proxy.SaveLastShotAsync(shotType);
+                if (retVal?.data != null) { await Logger.WriteFileAsync($"{DateTimeOffset.Now.ToString("ddHHmmss")}{retVal.fileExt}", retVal.data); }
+            }
+            finally
+            {
+                m_device_proxy.RestoreLogMode(oldMode);
+            }
             return retVal;
         }
 
