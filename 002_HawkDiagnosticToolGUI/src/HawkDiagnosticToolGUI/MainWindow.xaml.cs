@@ -153,7 +153,14 @@ namespace HDTGUI
             // Only delay if we haven't stopped already
             if (timeElapsed < TimeSpan.FromMilliseconds(minWaitTimeMs * 0.9) && !token.IsCancellationRequested)
             {
-                await Task.Delay(TimeSpan.FromMilliseconds(minWaitTimeMs) - timeElapsed, token);
+                try
+                {
+                    await Task.Delay(TimeSpan.FromMilliseconds(minWaitTimeMs) - timeElapsed, token);
+                }
+                catch (OperationCanceledException)
+                {
+                    // Stopped early: the caller still stops its animation
+                }
             }
         }
 
@@ -321,6 +328,10 @@ namespace HDTGUI
             {
                 throw new ArgumentOutOfRangeException("Text is probably too long for the UI to display");
             }
+            // Stop the rotation of an earlier success message
+            successRotationToken.Cancel();
+            successRotationToken = new CancellationTokenSource();
+            CancellationToken rotation = successRotationToken.Token;
             NotificationBorder.Dispatcher.Invoke(() =>
             {
                 NotificationBorder.Style = FindResource("NotificationBorderStyleSuccess") as Style;
@@ -341,7 +352,7 @@ namespace HDTGUI
                     {
                         while (true)
                         {
-                            await Task.Delay(tickTimeMs * 2);
+                            await Task.Delay(tickTimeMs * 2, rotation);
                             textBlock.Dispatcher.Invoke(() => { 
                                 textBlock.Text = flipFlop ? secondaryText : primaryText; 
                             });
