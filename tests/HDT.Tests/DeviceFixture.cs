@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using DeviceInterfaceLib;
 using DeviceInterfaceLib.Networking;
 using DeviceStandIn;
@@ -16,6 +17,8 @@ namespace HDT.Tests
     {
         public HawkStandIn Device { get; }
         public PribevioDeviceProxy Proxy { get; } = new PribevioDeviceProxy();
+        public Device ConnectedDevice =>
+            (Device)typeof(PribevioDeviceProxy).GetField("m_connectedDevice", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Proxy);
 
         public DeviceFixture(string model = "GCH100", string firmware = "3.0.5.0", bool connect = true)
         {

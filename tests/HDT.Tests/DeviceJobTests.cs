@@ -1,10 +1,12 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using DeviceInterfaceLib;
 using DeviceInterfaceLib.Constants;
+using DeviceInterfaceLib.Messages;
 using DeviceInterfaceLib.Networking;
 using DeviceInterfaceLib.Structures;
 using Xunit;
@@ -117,6 +119,36 @@ namespace HDT.Tests
             Assert.Equal("OK: sent 3 of 3, failed 0", f.Run("ping 100 3"));
             Assert.Equal("OK", f.Run("pingdsp"));
             Assert.Equal("OK", f.Run("pingfpga"));
+
+            var watch = Stopwatch.StartNew();
+            Assert.True(f.ConnectedDevice.Ping());
+            Assert.True(watch.ElapsedMilliseconds < 2000, "the ping waited for its time-out");
+            f.Device.Unanswered.Add((ushort)MessageType.PING_REQ);
+            Assert.False(f.ConnectedDevice.Ping());
+        }
+
+        private static byte[] Reply(MessageType type, params byte[][] parts)
+        {
+            byte[] payload = parts.SelectMany(p => p).ToArray();
+            var reply = new Message();
+            reply.Initialize((ushort)type, (uint)payload.Length);
+            payload.CopyTo(reply.Data(), Message.HeaderSize);
+            return reply.Data();
+        }
+
+        [Fact]
+        public void ShortRepliesAreReadAsFarAsTheyGo()
+        {
+            Assert.Equal(PictureData.PicStatus.ERR_DEFAULT, new GetPictureResponse(Reply(MessageType.GET_PICTURE_RSP, new byte[1])).GetData().status);
+
+            byte[] text = System.Text.Encoding.UTF8.GetBytes("ten bytes!");
+            LogFileData log = new GetLogFileResponse(Reply(MessageType.GET_LOG_FILE_RSP,
+                new[] { (byte)ResponseCode.OK }, BitConverter.GetBytes(100u), new byte[MessageConstants.FILE_NAME_LEN], text)).GetLogFile();
+            Assert.Equal(text, log.log_file);
+
+            TrackingStatus modes = new GetTrackModeResponse(Reply(MessageType.GET_TRACK_MODE_RSP,
+                new[] { (byte)TrackingMode.Golf }, BitConverter.GetBytes(7u), BitConverter.GetBytes(3u))).TrackingStatus;
+            Assert.Equal("Current: Golf\nEnabled: Golf, Soccer\nSupported: Golf, Soccer, BiDirectionalSoccer", modes.ToString());
         }
 
         [Fact]

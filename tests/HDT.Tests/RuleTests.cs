@@ -65,6 +65,20 @@ namespace HDT.Tests
         }
 
         [Fact]
+        public void ARequestAfterAWifiChangeRestartsThePingLoop()
+        {
+            using var f = new DeviceFixture();
+            Assert.Equal("OK", f.Run("wifi set Home secret"));
+            Thread.Sleep(300);
+            Assert.False(f.ConnectedDevice.pingThreadExists_);
+
+            f.Run("temperature");
+
+            Thread.Sleep(300);
+            Assert.True(f.ConnectedDevice.pingThreadExists_);
+        }
+
+        [Fact]
         public void TakePictureMessageGivesTheParametersJsonForBothConstructors()
         {
             var picParams = TakePictureParametersHawk.GetDefaultPicParamsFromFile();

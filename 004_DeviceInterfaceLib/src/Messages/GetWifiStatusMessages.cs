@@ -30,7 +30,7 @@ namespace DeviceInterfaceLib.Messages
         public GetWifiStatusResponse(byte[] rcvd_data) : base(rcvd_data)
         {
             m_wifi_data.is_valid = false;
-            if (rcvd_data.Length >= 17)
+            if (rcvd_data.Length >= 6 + 1 + IP_ADDR_LEN)
             {
                 int offset = 6;
                 m_wifi_data.rf_channel=rcvd_data[offset];

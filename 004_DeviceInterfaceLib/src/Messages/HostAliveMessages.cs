@@ -26,6 +26,7 @@ namespace DeviceInterfaceLib.Messages
 
         public void setHostName(string name)
         {
+            Array.Clear(data_, 6, 20);
             System.Buffer.BlockCopy(Encoding.ASCII.GetBytes(name), 0,
                                     data_, 6, Math.Min(name.Length, 20));
         }
@@ -48,7 +49,7 @@ namespace DeviceInterfaceLib.Messages
         public void setTargetSerial(string name)
         {
             System.Buffer.BlockCopy(Encoding.ASCII.GetBytes(name), 0,
-                                    data_, 6 + 20 + 20, Math.Min(name.Length, 20));
+                                    data_, 6 + 20 + 20, Math.Min(name.Length, 8));
         }
 
         public void setGroup(byte group)

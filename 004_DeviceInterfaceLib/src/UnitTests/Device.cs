@@ -70,7 +70,7 @@ namespace DeviceInterfaceLib.Networking
                 // Calculate the number of packets we need to send... 57 is the payload we can send in one package
                 uint len = (uint)message.SizeFromHeader() + hdr;
                 uint payload_len = 64 - 1 - hdr;  // 57
-                uint packetnum = 1 + len / payload_len;
+                uint packetnum = (len + payload_len - 1) / payload_len;
                 int current_pos = 0;
                 byte[] dt = message.Data();
                 if (packetnum == 1)
@@ -100,7 +100,10 @@ namespace DeviceInterfaceLib.Networking
                     }
                 }
             }
-            catch { }
+            catch (Exception e)
+            {
+                Logger.Debug("DEVICE: USB send failed: " + e.Message);
+            }
         }
         protected internal override bool Refresh()
         {
@@ -108,10 +111,15 @@ namespace DeviceInterfaceLib.Networking
             var list = GetDevices().Result;
             foreach (var dev in list)
             {
-                if (dev.Equals(this))
+                if (dev.Equals(Info))
                 {
+                    Stream?.Close();
                     Device = dev.Aux1 as HidSharp.HidDevice;
                     Stream = dev.Aux2 as HidSharp.HidStream;
+                }
+                else
+                {
+                    (dev.Aux2 as HidSharp.HidStream)?.Close();
                 }
             }
             return true;
@@ -181,9 +189,10 @@ namespace DeviceInterfaceLib.Networking
 
                 foreach (var dev in devices)
                 {
+                    HidSharp.HidStream stream = null;
                     try
                     {
-                        var stream = dev.Open();
+                        stream = dev.Open();
                         // Now send a GetDeviceInfoMessage to see if it responds properly
                         byte[] buffer = APIToHID(new GetDeviceInfoMessage());
                         await stream.WriteAsync(buffer, 0, buffer.Length);
@@ -202,11 +211,13 @@ namespace DeviceInterfaceLib.Networking
                             if (!newDevices.Contains(devInfo))  // Make sure we don't add two of the same...
                             {
                                 newDevices.Add(devInfo);
+                                stream = null; // kept open in devInfo.Aux2
                                 Logger.Debug("Found USB Device: " + devInfo.Serial);
                             }
                         }
                     }
                     catch { }
+                    stream?.Close();
                 }
             }
             return newDevices;

@@ -42,6 +42,10 @@ namespace DeviceInterfaceLib.Messages
 
             Int32 index = 6;
 
+            if (SizeFromHeader() < sizeof(UInt32)) {
+                return picture; // a short reply holds no status: ERR_DEFAULT
+            }
+
             picture.status = (PictureData.PicStatus)ToUInt32(index);
             index += sizeof(UInt32);
 

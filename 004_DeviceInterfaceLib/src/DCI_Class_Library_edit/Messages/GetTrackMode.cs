@@ -34,9 +34,9 @@ namespace DeviceInterfaceLib.Messages
                 if (this.SizeFromHeader() > 7)
                 {
                     UInt32 supported_tracking_modes = ToUInt32(7);
-                    UInt32 enabled_tracking_modes = ToUInt32(11);
+                    UInt32 enabled_tracking_modes = this.SizeFromHeader() > 8 ? ToUInt32(11) : 0;
                     List<Int32> sizes = new List<Int32>();
-                    List<TrackingMode> bits = parseBitForTrackModes(ToUInt32(15));
+                    List<TrackingMode> bits = parseBitForTrackModes(this.SizeFromHeader() > 12 ? ToUInt32(15) : 0);
 
                     if ((supported_tracking_modes & 1) != 0){
                         array.SupportedTrackingModes.Add((TrackingMode)0);
@@ -61,10 +61,10 @@ namespace DeviceInterfaceLib.Messages
                         array.EnabledTrackingModes.Add((TrackingMode)2);
                     }
 
-                    for (int i = 19; i < data_.Length; i += 2)
+                    for (int i = 19; i + 1 < data_.Length; i += 2)
                         sizes.Add((Int32)ToUInt16(i));
 
-                    for (int i =0; i < bits.Count; ++i)
+                    for (int i =0; i < bits.Count && i < sizes.Count; ++i)
                     {
                         array.TrialStatuses.Add(new TrialStatus(bits[i], sizes[i]));
                     }

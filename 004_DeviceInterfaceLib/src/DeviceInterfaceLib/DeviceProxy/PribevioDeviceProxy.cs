@@ -49,7 +49,7 @@ namespace DeviceInterfaceLib
         {
             bool result = false;
             m_validation_status = DeviceValidationStatus.NotCompleted;
-            m_deviceAssertions.Clear();
+            lock (m_deviceAssertions) m_deviceAssertions.Clear();
 
             if (m_connectedDevice != null)
             {
@@ -588,7 +588,7 @@ namespace DeviceInterfaceLib
             return m_connectedDevice?.GetVersion();
         }
 
-        public IList<DeviceAssertion> GetDeviceAssertions() => m_deviceAssertions;
+        public IList<DeviceAssertion> GetDeviceAssertions() { lock (m_deviceAssertions) return m_deviceAssertions.ToList(); }
 
         public ResponseCode ResetGcq()
         {
@@ -599,7 +599,7 @@ namespace DeviceInterfaceLib
         public ResponseCode SendNewFwFile(byte[] fileBytes, FirmwareFileTypes file_type, int wait_time_per_MB)
         {
             ResponseCode final_result = ResponseCode.ERROR;
-            int wait_time_seconds = 10 + (wait_time_per_MB * (fileBytes?.Length ?? 0) / (1024 * 1024));
+            int wait_time_seconds = 10 + (int)((long)wait_time_per_MB * (fileBytes?.Length ?? 0) / (1024 * 1024));
             if (this.m_connectedDevice == null || this.m_connectedDevice?.Info == null)
             {
                 final_result = ResponseCode.DEVICE_DISCONNECTED;
@@ -710,8 +710,14 @@ namespace DeviceInterfaceLib
 
                 device.Mtp.ConnectionInfo = devNetDevice.ConnectionInfo;
                 device.Mtp.Connect();
-                device.Mtp.SendFile(fileBytes, targetName);
-                device.Mtp.Disconnect();
+                try
+                {
+                    device.Mtp.SendFile(fileBytes, targetName);
+                }
+                finally
+                {
+                    device.Mtp.Disconnect();
+                }
 
                 result = true;
             }
@@ -915,7 +921,7 @@ namespace DeviceInterfaceLib
                 Logger.Debug("Retrying Handedness...");
                 Thread.Sleep(MODE_TIMEOUT_MS);
 
-                result = (IsRightHanded() == true && handedness == 0) ? ResponseCode.OK : result;
+                result = (IsRightHanded() == (handedness == MessageConstants.HAND_RIGHT)) ? ResponseCode.OK : result;
             }
             return result;
         }
@@ -1165,7 +1171,7 @@ namespace DeviceInterfaceLib
 
         private void DeviceAssertionHandler(object sender, DeviceAssertedArgs e)
         {
-            m_deviceAssertions.Add(e.Data);
+            lock (m_deviceAssertions) m_deviceAssertions.Add(e.Data);
             Logger.Debug($"Got Device Assertion in Device Proxy with code {e?.Data.Code}");
         }
 

@@ -42,7 +42,7 @@ namespace DeviceInterfaceLib.Helpers
 
             private Aes CreateAes(byte[] peerPublicKey)
             {
-                var peer = ECDiffieHellman.Create(new ECParameters
+                using var peer = ECDiffieHellman.Create(new ECParameters
                 {
                     Curve = ECCurve.NamedCurves.nistP256,
                     Q = new ECPoint { X = peerPublicKey[..32], Y = peerPublicKey[32..64] }

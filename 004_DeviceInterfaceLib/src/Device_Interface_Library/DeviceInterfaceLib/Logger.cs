@@ -40,34 +40,32 @@ namespace DeviceInterfaceLib
 		{
 			string messageToSave;
 
-			// log timestamp first into file for new messages
-			if( m_append_timestamp )
+			// The timestamp flag is read and set under the same lock as the write
+			lock( _file_lock )
 			{
-				messageToSave = DateTime.Now.ToLongTimeString() + ": " + message_to_log;
-
-				// Atomic write with all pieces prepared
-				lock( _file_lock )
+				// log timestamp first into file for new messages
+				if( m_append_timestamp )
 				{
+					messageToSave = DateTime.Now.ToLongTimeString() + ": " + message_to_log;
+
+					// Atomic write with all pieces prepared
 					File.AppendAllText( m_file_name, messageToSave );
 				}
-			}
-			else
-			{
-				// message already has timestamp, just log it
-				lock( _file_lock )
+				else
 				{
+					// message already has timestamp, just log it
 					File.AppendAllText(m_file_name, message_to_log);
 				}
-			}
 
-			// Put on new line after '\n' is in the message
-			if( !string.IsNullOrEmpty( message_to_log ) && message_to_log[ message_to_log.Length - 1 ].Equals( '\n' ) )
-			{
-				m_append_timestamp = true;
-			}
-			else
-			{
-				m_append_timestamp = false;
+				// Put on new line after '\n' is in the message
+				if( !string.IsNullOrEmpty( message_to_log ) && message_to_log[ message_to_log.Length - 1 ].Equals( '\n' ) )
+				{
+					m_append_timestamp = true;
+				}
+				else
+				{
+					m_append_timestamp = false;
+				}
 			}
 		}
 

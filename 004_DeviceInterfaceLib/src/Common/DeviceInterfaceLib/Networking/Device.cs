@@ -50,6 +50,7 @@ namespace DeviceInterfaceLib.Networking
 
         private Thread pinger_;
         protected internal volatile bool pingThreadExists_ = false;
+        private readonly object pingLock_ = new object();
         private Task longCmdTask_;
         private volatile DeviceInterfaceLib.Constants.LogMode logMode_ = LogMode.LOG_MODE_INVALID;
         private DeviceInterfaceLib.Messages.GetDeviceKeyExchangeResponse getDeviceKeyExchangeResponse_;
@@ -444,8 +445,7 @@ namespace DeviceInterfaceLib.Networking
 
         public bool Ping()
         {
-            SendRequest(new PingMessage());
-            return pingGood_;
+            return SendRequest(new PingMessage()) && pingGood_;
         }
 
         public bool Ping(int number_of_bytes)
@@ -969,7 +969,7 @@ namespace DeviceInterfaceLib.Networking
             requestCompleted_ = false;
             commandSupported_ = true;
 
-            longCmdCancel_.Cancel();
+            CancelLongCmd();
             Send(msg);
 
             for (int t = 0; !requestCompleted_
@@ -1028,10 +1028,13 @@ namespace DeviceInterfaceLib.Networking
 
         private void PingLoop()
         {
-            if (pingThreadExists_)
-                return;
+            lock (pingLock_)
+            {
+                if (pingThreadExists_)
+                    return;
 
-            pingThreadExists_ = true;
+                pingThreadExists_ = true;
+            }
             isLive_ = false;
             int numPingErrors = 0;
             int numMillisecsUntilPing = pingMillisecs_;
@@ -1339,6 +1342,7 @@ namespace DeviceInterfaceLib.Networking
             else if (msg.Type() == new PingResponse().Type())
             {
                 pingGood_ = new PingResponse(msg.Data()).PingGood();
+                requestCompleted_ = true;
             }
             else if (msg.Type() == new VariablePingResponse().Type())
             {

@@ -46,6 +46,7 @@ namespace DeviceInterfaceLib.Networking
             catch (Exception e)
             {
                 Logger.Debug("DEVICE: TCP connect failed: " + e.Message);
+                client_?.Close();
                 return false;
             }
         }

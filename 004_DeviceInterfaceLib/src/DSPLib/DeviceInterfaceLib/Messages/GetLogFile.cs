@@ -61,6 +61,7 @@ namespace DeviceInterfaceLib.Messages
                         if (returned_file_size != actual_binary_file_size) {
                             Logger.LogAndPrintLine(String.Format("DEVICE: Warning! file size mismatch. rcvd {0} bytes, expecting {1}",
                                  actual_binary_file_size, returned_file_size), ConsoleColor.Yellow);
+                            returned_file_size = Math.Min(returned_file_size, actual_binary_file_size);
                         }
 
                         if (returned_file_size < MAX_LOG_FILE_SIZE) {

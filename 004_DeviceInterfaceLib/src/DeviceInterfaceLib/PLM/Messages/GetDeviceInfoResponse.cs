@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
 
         public void SetDevice(DeviceInfo dev)
         {
-            Initialize(4610, 53);
+            Initialize(4610, 49);
 
             System.Buffer.BlockCopy(System.Text.Encoding.ASCII.GetBytes(dev.Name), 0, data_, PAYLOAD_OFFSET + 0, Math.Min(dev.Name.Length, 20));
             System.Buffer.BlockCopy(System.Text.Encoding.ASCII.GetBytes(dev.Serial), 0, data_, PAYLOAD_OFFSET + 20, Math.Min(dev.Serial.Length, 8));
