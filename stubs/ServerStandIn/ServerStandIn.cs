@@ -53,46 +53,49 @@ namespace ServerStandIn
         {
             while (listener_.IsListening)
             {
-                HttpListenerContext context;
                 try
                 {
-                    context = listener_.GetContext();
+                    Answer(listener_.GetContext());
                 }
-                catch (Exception)
+                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is InvalidOperationException)
                 {
-                    return;
+                    // stopped, perhaps while answering, or the client went away
                 }
-                string name = context.Request.Url.Segments[^1];
-                if (context.Request.HttpMethod == "GET" && name == "PollForCommand")
-                {
-                    if (string.IsNullOrEmpty(context.Request.QueryString["serialNum"]))
-                    {
-                        context.Response.StatusCode = 404;
-                    }
-                    else if (Commands.TryDequeue(out string command))
-                    {
-                        Console.WriteLine($"POLL {context.Request.Url.Query} -> {command}");
-                        byte[] body = Encoding.UTF8.GetBytes(command);
-                        context.Response.ContentType = "application/json";
-                        context.Response.OutputStream.Write(body);
-                    }
-                    else
-                    {
-                        context.Response.StatusCode = 204;
-                    }
-                }
-                else if (context.Request.HttpMethod == "POST")
-                {
-                    string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-                    Console.WriteLine($"POST {name}: {(body.Length > 2000 ? body.Substring(0, 2000) + "..." : body)}");
-                    Posted.Add((name, body));
-                }
-                else
+            }
+        }
+
+        private void Answer(HttpListenerContext context)
+        {
+            string name = context.Request.Url.Segments[^1];
+            if (context.Request.HttpMethod == "GET" && name == "PollForCommand")
+            {
+                if (string.IsNullOrEmpty(context.Request.QueryString["serialNum"]))
                 {
                     context.Response.StatusCode = 404;
                 }
-                context.Response.Close();
+                else if (Commands.TryDequeue(out string command))
+                {
+                    Console.WriteLine($"POLL {context.Request.Url.Query} -> {command}");
+                    byte[] body = Encoding.UTF8.GetBytes(command);
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(body);
+                }
+                else
+                {
+                    context.Response.StatusCode = 204;
+                }
             }
+            else if (context.Request.HttpMethod == "POST")
+            {
+                string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+                Console.WriteLine($"POST {name}: {(body.Length > 2000 ? body.Substring(0, 2000) + "..." : body)}");
+                Posted.Add((name, body));
+            }
+            else
+            {
+                context.Response.StatusCode = 404;
+            }
+            context.Response.Close();
         }
 
         /// <summary>
