@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 namespace CloudProxyService
 {
     /// <summary>
-    /// Executes comamnds through the device interface and returns the result
+    /// Executes commands through the device interface and returns the result
     /// </summary>
     class CommandExecutionManager
     {
@@ -43,7 +43,7 @@ namespace CloudProxyService
 
         #region Public methods
 
-        public async Task<ResponseCode> SendShotUnsolictedAsync(SendShotInfo ssi, DeviceInfo di)
+        public async Task<ResponseCode> SendShotUnsolicitedAsync(SendShotInfo ssi, DeviceInfo di)
         {
             SaveShotData shot = await SaveShotInternalAsync(ssi.shot_type);
             ssi.file = shot;
@@ -58,7 +58,7 @@ namespace CloudProxyService
             return shot?.status ?? ResponseCode.ERROR;
         }
 
-        public async Task<ResponseCode> SendLogsUnsolictedAsync(DeviceInfo di)
+        public async Task<ResponseCode> SendLogsUnsolicitedAsync(DeviceInfo di)
         {
             LogFileData logfile = await GetLogFileInternalAsync((byte)LogfileType.ScanLogFile, di.Name + di.Serial);
             if (logfile.is_valid) { await Logger.WriteFileAsync($"{DateTime.Now.ToString("HHmmss_")}{logfile.file_name}", logfile.log_file); }

@@ -150,12 +150,12 @@ namespace CloudProxyService
 
         public Task<ResponseCode> SendShot(SendShotInfo shotInfo)
         {
-            return m_command_manager.SendShotUnsolictedAsync(shotInfo, m_device_proxy.DeviceInfo);
+            return m_command_manager.SendShotUnsolicitedAsync(shotInfo, m_device_proxy.DeviceInfo);
         }
 
         public Task<ResponseCode> SendLog()
         {
-            return m_command_manager.SendLogsUnsolictedAsync(m_device_proxy.DeviceInfo);
+            return m_command_manager.SendLogsUnsolicitedAsync(m_device_proxy.DeviceInfo);
         }
     }
 }
