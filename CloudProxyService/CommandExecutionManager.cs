@@ -49,10 +49,10 @@ namespace CloudProxyService
             ssi.file = shot;
             Response resp = WebStructureBuilder.BuildResponse(null, di, ssi, shot?.status ?? ResponseCode.ERROR);
             string payload = JsonSerializer.Serialize(resp);
-            HttpResponseMessage retVal = await PostAsync(Commands.SaveLastShot, payload, new CancellationTokenSource().Token);
-            if (!retVal.IsSuccessStatusCode)
+            HttpResponseMessage response = await PostAsync(Commands.SaveLastShot, payload, new CancellationTokenSource().Token);
+            if (!response.IsSuccessStatusCode)
             {
-                Logger.Error($"Failed to post Last Shot with code {retVal.StatusCode}: {retVal.ReasonPhrase}");
+                Logger.Error($"Failed to post Last Shot with code {response.StatusCode}: {response.ReasonPhrase}");
                 return ResponseCode.HTTP_ERROR;
             }
             return shot?.status ?? ResponseCode.ERROR;
@@ -72,11 +72,11 @@ namespace CloudProxyService
         {
             Response resp = WebStructureBuilder.BuildResponse(null, di, logfile, logfile?.status ?? ResponseCode.ERROR);
             string payload = JsonSerializer.Serialize(resp);
-            HttpResponseMessage retVal = await PostAsync(Commands.SendLogFile, payload, new CancellationTokenSource().Token);
-            Logger.LogAndPrintLine("GETLOG: Finished uploading log with status " + retVal.StatusCode.ToString());
-            if (!retVal.IsSuccessStatusCode)
+            HttpResponseMessage response = await PostAsync(Commands.SendLogFile, payload, new CancellationTokenSource().Token);
+            Logger.LogAndPrintLine("GETLOG: Finished uploading log with status " + response.StatusCode.ToString());
+            if (!response.IsSuccessStatusCode)
             {
-                Logger.Error($"Failed to post Device Log File with code {retVal.StatusCode}: {retVal.ReasonPhrase}");
+                Logger.Error($"Failed to post Device Log File with code {response.StatusCode}: {response.ReasonPhrase}");
                 return ResponseCode.HTTP_ERROR;
             }
             return logfile?.status ?? ResponseCode.ERROR;
@@ -197,34 +197,34 @@ namespace CloudProxyService
             });
         }
 
-        private async Task<Response> ExecuteSendLedCalData(Command arg1, DeviceInfo arg2)
+        private async Task<Response> ExecuteSendLedCalData(Command cmd, DeviceInfo dev)
         {
             return await Task.Run(() =>
             {
                 LedCalData cal_data = m_device_proxy.GetLedCalData() ?? new LedCalData();
-                return WebStructureBuilder.BuildResponse(arg1, arg2, cal_data, cal_data.response_code);
+                return WebStructureBuilder.BuildResponse(cmd, dev, cal_data, cal_data.response_code);
             });
         }
 
-        private async Task<Response> ExecuteSendDeviceDocket(Command arg1, DeviceInfo arg2)
+        private async Task<Response> ExecuteSendDeviceDocket(Command cmd, DeviceInfo dev)
         {
             return await Task.Run(() => {
                 DeviceDocketData docket = m_device_proxy.GetDocket();
                 ResponseCode resp_code = docket?.isValid == true ? ResponseCode.OK : ResponseCode.ERROR;
-                return WebStructureBuilder.BuildResponse(arg1, arg2, docket, resp_code);
+                return WebStructureBuilder.BuildResponse(cmd, dev, docket, resp_code);
             });
         }
 
-        private async Task<Response> ExecuteSendEnvironmentInfo(Command arg1, DeviceInfo arg2)
+        private async Task<Response> ExecuteSendEnvironmentInfo(Command cmd, DeviceInfo dev)
         {
             return await Task.Run(() =>
             {
-                AccelerometerData accel = arg2.IsHawkDevice() ? new AccelerometerData() : m_device_proxy.GetAccelData(false);
+                AccelerometerData accel = dev.IsHawkDevice() ? new AccelerometerData() : m_device_proxy.GetAccelData(false);
                 AltimeterData alt = m_device_proxy.GetAltData();
                 int temp = m_device_proxy.GetTemperature();
                 EnvironmentalData environmentalData = new EnvironmentalData() { accelerometer = accel, altimeter = alt, temperature = temp };
-                var respCode = (arg2.IsHawkDevice() || accel.IsDataValid) && alt.IsDataValid && temp != int.MinValue ? ResponseCode.OK : ResponseCode.ERROR;
-                return WebStructureBuilder.BuildResponse(arg1, arg2, environmentalData, respCode);
+                var respCode = (dev.IsHawkDevice() || accel.IsDataValid) && alt.IsDataValid && temp != int.MinValue ? ResponseCode.OK : ResponseCode.ERROR;
+                return WebStructureBuilder.BuildResponse(cmd, dev, environmentalData, respCode);
             });
         }
 
