@@ -117,23 +117,23 @@ namespace CloudProxyService
             catch (ArgumentNullException ex)
             {
                 Logger.Error("Null Server param " + ex.ParamName);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.INVALID_PARAM); ;
+                resp = cmd == null ? null : WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.INVALID_PARAM);
             }
             catch (ArgumentOutOfRangeException ex)
             {
                 Logger.Error("Invalid Server param " + ex.ParamName);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.INVALID_PARAM); ;
+                resp = cmd == null ? null : WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.INVALID_PARAM);
             }
             catch (NotSupportedException ex)
             {
                 Logger.Error("Tried to execute unsupported message: " + ex.Message);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.NOT_SUPPORTED); ;
+                resp = cmd == null ? null : WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.NOT_SUPPORTED);
             }
             catch (OperationCanceledException) { }
             catch (Exception ex)
             {
                 Logger.Error("ExecuteCommandAsync(" + cmd?.name +"): " + ex.Message);
-                resp = cmd == null ? null : resp = WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.ERROR); ;
+                resp = cmd == null ? null : WebStructureBuilder.BuildResponse(cmd, dev, null, ResponseCode.ERROR);
             }
 
             if(resp != null)
