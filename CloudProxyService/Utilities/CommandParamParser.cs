@@ -71,13 +71,11 @@ namespace CloudProxyService.Utilities
             }
             if (TryGetParameter(cmd, CommandParams.strobeLowRail, ref val))
             {
-                byte x_val = byte.Parse(val);
-                pic.Strobe.LowRail = (GchStrobeType)x_val;
+                pic.Strobe.LowRail = (GchStrobeType)byte.Parse(val);
             }
             if(TryGetParameter(cmd, CommandParams.strobeHighRail, ref val))
             {
-                byte x_val = byte.Parse(val);
-                pic.Strobe.HighRail = (GchStrobeType)x_val;
+                pic.Strobe.HighRail = (GchStrobeType)byte.Parse(val);
             } 
             else
             {

@@ -26,8 +26,7 @@ namespace CloudProxyService.Utilities
         public static string BuildPollingQuery(DeviceInfo dev)
         {
             string serial = HttpUtility.UrlEncode(dev.Serial);
-            string type = dev.Name;
-            type = HttpUtility.UrlEncode(type);
+            string type = HttpUtility.UrlEncode(dev.Name);
             return $"?serialNum={serial}&deviceType={type}";
         }
 

@@ -9,7 +9,7 @@ namespace CloudProxyService.Utilities
     {
         public static AllDeviceInfo BuildAllDeviceInfo(DeviceInfo dev, VersionData ver, WifiStatusData wifi)
         {
-            return new HdtWebStructures.AllDeviceInfo()
+            return new AllDeviceInfo()
             {
                 name = dev?.Name,
                 serialNum = dev?.Serial,
@@ -22,11 +22,11 @@ namespace CloudProxyService.Utilities
                 dsp = ver?.DspVersion,
                 ethernetIP = dev?.ConnectionType == DeviceInterfaceLib.Networking.ConnectType.Ethernet ? dev?.Aux1 as string : "",
                 wifiIP = wifi?.ip_address,
-                wifiChannel = wifi?.rf_channel ?? (byte)0
+                wifiChannel = wifi?.rf_channel ?? 0
             };
         }
 
-        public static HdtWebStructures.Response BuildResponse(Command cmd, DeviceInfo device, object payload, ResponseCode code = ResponseCode.OK)
+        public static Response BuildResponse(Command cmd, DeviceInfo device, object payload, ResponseCode code = ResponseCode.OK)
         {
             return new Response()
             {
