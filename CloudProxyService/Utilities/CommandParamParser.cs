@@ -192,7 +192,7 @@ namespace CloudProxyService.Utilities
             {
                 throw new ArgumentNullException(CommandParams.shotType);
             }
-            if (!Byte.TryParse(shotStr, out var retval) || (retval!=0 && retval != 1))
+            if (!Byte.TryParse(shotStr, out var retval) || (retval != MessageConstants.SHOT_TYPE_BALL && retval != MessageConstants.SHOT_TYPE_CLUB))
             {
                 throw new ArgumentOutOfRangeException(CommandParams.shotType);
             }
@@ -217,7 +217,7 @@ namespace CloudProxyService.Utilities
             {
                 throw new ArgumentNullException(CommandParams.logFile);
             }
-            if (!Byte.TryParse(param, out var retval) || (retval != (byte)0 && retval != (byte)1 && retval != (byte)'\''))
+            if (!Byte.TryParse(param, out var retval) || (retval != (byte)LogfileType.HdtLogFile && retval != MessageConstants.CURRENT_LOG_FILE && retval != (byte)LogfileType.ScanLogFile))
             {
                 throw new ArgumentOutOfRangeException(CommandParams.logFile);
             }
