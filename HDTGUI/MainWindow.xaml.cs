@@ -214,7 +214,7 @@ namespace HDTGUI
                     else
                         modelImg = "/Assets/gc-quad-icon-3x.png";
 
-                    ComboBoxDeviceItem p = new ComboBoxDeviceItem
+                    ComboBoxDeviceItem item = new ComboBoxDeviceItem
                     {
                         Device = device,
                         DeviceSerialNumber = device.Serial,
@@ -223,7 +223,7 @@ namespace HDTGUI
                         ConnectionType = connType
                     };
 
-                    DevicesComboBox.Items.Add(p);
+                    DevicesComboBox.Items.Add(item);
                 }
                 DevicesComboBox.Items.Add(deviceComboBoxRefreshItem);
             });
@@ -232,26 +232,26 @@ namespace HDTGUI
         // This function allows us to add an item to the combo box that indicates the select list can be refreshed
         private void InitDefaultComboBoxItems()
         {
-           StackPanel sp1 = new StackPanel
+            StackPanel refreshPanel = new StackPanel
             {
                 Orientation = Orientation.Horizontal
             };
 
-            sp1.Children.Add(new Label
+            refreshPanel.Children.Add(new Label
             {
                 Content = "Refresh List",
                 Style = TryFindResource("BasicText") as Style,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Left,
                 IsHitTestVisible = false
             });
-            sp1.Children.Add(RefreshDevicesImage);
+            refreshPanel.Children.Add(RefreshDevicesImage);
 
             deviceComboBoxRefreshItem = new Button
             {
                 Content = new Border
                 {
                     BorderThickness = new Thickness(0, 1, 0, 0),
-                    Child = sp1,
+                    Child = refreshPanel,
                     IsHitTestVisible = false
                 },
                 Style = TryFindResource("ComboBoxButton") as Style
@@ -259,7 +259,7 @@ namespace HDTGUI
             deviceComboBoxRefreshItem.Click += RefreshDevices_Click;
 
             var clubComboBox = this.FindName("ClubComboBox") as ComboBox;
-            var clubRefreshItems = new SendShotInfo.Club[] {
+            var clubItems = new SendShotInfo.Club[] {
                 SendShotInfo.Club.Driver,
                 SendShotInfo.Club.Wood,
                 SendShotInfo.Club.Hybrid,
@@ -267,7 +267,7 @@ namespace HDTGUI
                 SendShotInfo.Club.Wedge,
                 SendShotInfo.Club.Putter
             };
-            foreach (var club in clubRefreshItems)
+            foreach (var club in clubItems)
             {
                 clubComboBox.Items.Add(new ComboBoxDeviceItem
                 {
@@ -428,14 +428,14 @@ namespace HDTGUI
 
                 // Games request
                 currentContainer = GamesContainer;
-                TrackingStatus ts = await this.cloudProxy.GetGamesAsync(diagnosticsTaskToken.Token);
-                if (ts == null) throw new NotConnectedException();
-                currentContainer.ContentText = String.Join(", ", ts.EnabledTrackingModes);
+                TrackingStatus trackingStatus = await this.cloudProxy.GetGamesAsync(diagnosticsTaskToken.Token);
+                if (trackingStatus == null) throw new NotConnectedException();
+                currentContainer.ContentText = String.Join(", ", trackingStatus.EnabledTrackingModes);
                 visuals.SetDiagnosticTextColor(BlockColors.BlockColorActive, currentContainer);
 
                 // CurrentGame request
                 currentContainer = CurrentGameContainer;
-                currentContainer.ContentText = ts.CurrentTrackingMode.ToString();
+                currentContainer.ContentText = trackingStatus.CurrentTrackingMode.ToString();
                 visuals.SetDiagnosticTextColor(BlockColors.BlockColorActive, currentContainer);
 
                 // StatusCodes request
@@ -501,20 +501,20 @@ namespace HDTGUI
 
                 // Validation
                 currentContainer = ValidationContainer;
-                DeviceValidationStatus vs;
+                DeviceValidationStatus validationStatus;
                 
                 if (validateDevice)
                 {
-                    vs = await this.cloudProxy.ValidateAsync(diagnosticsTaskToken.Token);
+                    validationStatus = await this.cloudProxy.ValidateAsync(diagnosticsTaskToken.Token);
                 }
                 // Use last validation status output
                 else
                 {
-                    vs = this.cloudProxy.GetLastValidationStatus();
+                    validationStatus = this.cloudProxy.GetLastValidationStatus();
                 }
 
-                currentContainer.ContentText = vs.GetEnumMemberAttrValue();
-                switch (vs)
+                currentContainer.ContentText = validationStatus.GetEnumMemberAttrValue();
+                switch (validationStatus)
                 {
                     case DeviceValidationStatus.Successful:
                         visuals.SetDiagnosticTextColor(BlockColors.BlockColorActive, currentContainer);
@@ -591,13 +591,13 @@ namespace HDTGUI
             // Create the shot info
             SendShotInfo toSend = new SendShotInfo();
 
-            var checkBox = from box in visuals.BallCheckBoxes.Union(visuals.ClubCheckBoxes)
+            var checkedBoxes = from box in visuals.BallCheckBoxes.Union(visuals.ClubCheckBoxes)
                            where box.IsChecked ?? false
                            select box;
 
             var problemsChecked = new List<SendShotInfo.ProblemsChecked>();
 
-            foreach (var box in checkBox)
+            foreach (var box in checkedBoxes)
             {
                 switch (box.Name)
                 {
@@ -784,14 +784,14 @@ namespace HDTGUI
         }
 
         // Called after sending the shot
-        private void OnSendShotComplete(Task<ResponseCode> sender)
+        private void OnSendShotComplete(Task<ResponseCode> task)
         {
             ResponseCode resp = ResponseCode.ERROR;
             string failureMsg = "In OnSendShotComplete: Unknown Error Ocurred";
 
             try
             {
-                resp = sender.Result;
+                resp = task.Result;
 
                 switch (resp)
                 {
@@ -916,20 +916,20 @@ namespace HDTGUI
             }
         }
         // Called after sending the log
-        private void OnSendLogComplete(Task<ResponseCode> sender)
+        private void OnSendLogComplete(Task<ResponseCode> task)
         {
             try
             {
                 // Return to state before sending a log
                 SafeAdvanceVisualState(this.getLogLastState);
 
-                if (sender.Result == ResponseCode.OK)
+                if (task.Result == ResponseCode.OK)
                 {
                     this.ShowSuccess("Sent Log Successfully");
                 }
                 else
                 {
-                    ShowError($"Trouble Getting Log: {sender.Result}");
+                    ShowError($"Trouble Getting Log: {task.Result}");
                 }
             }
             catch (Exception e)
