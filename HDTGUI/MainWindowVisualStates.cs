@@ -7,20 +7,20 @@ namespace HDTGUI
 {
     public class MainWindowVisualStates
     {
-        private readonly MainWindow w;
+        private readonly MainWindow window;
         private State state;
         private bool clubEnabled;
 
-        public MainWindowVisualStates(MainWindow w)
+        public MainWindowVisualStates(MainWindow window)
         {
-            this.w = w;
+            this.window = window;
         }
 
-        public CheckBox[] BallCheckBoxes => new[] { w.CB_Ball_Launch, w.CB_Ball_Speed, w.CB_Ball_Spin, w.CB_Ball_Elevation, w.CB_Ball_Azimuth, w.CB_Ball_Other };
+        public CheckBox[] BallCheckBoxes => new[] { window.CB_Ball_Launch, window.CB_Ball_Speed, window.CB_Ball_Spin, window.CB_Ball_Elevation, window.CB_Ball_Azimuth, window.CB_Ball_Other };
 
-        public CheckBox[] ClubCheckBoxes => new[] { w.CB_Club_Data, w.CB_Club_Speed, w.CB_Club_AoA, w.CB_Club_LoftLie, w.CB_Club_Face, w.CB_Club_Path, w.CB_Club_Other };
+        public CheckBox[] ClubCheckBoxes => new[] { window.CB_Club_Data, window.CB_Club_Speed, window.CB_Club_AoA, window.CB_Club_LoftLie, window.CB_Club_Face, window.CB_Club_Path, window.CB_Club_Other };
 
-        private DiagnosticsText[] Diagnostics => new[] { w.FwVersionContainer, w.GamesContainer, w.CurrentGameContainer, w.StatusCodesContainer, w.InternetContainer, w.ConnectionContainer, w.ValidationContainer };
+        private DiagnosticsText[] Diagnostics => new[] { window.FwVersionContainer, window.GamesContainer, window.CurrentGameContainer, window.StatusCodesContainer, window.InternetContainer, window.ConnectionContainer, window.ValidationContainer };
 
         public bool ClubEnabled
         {
@@ -40,8 +40,8 @@ namespace HDTGUI
             {
                 state = value;
                 int step = value.ToString()[4] - '0';
-                var borders = new[] { w.Step1Border, w.Step2Border, w.Step3Border, w.Step4Border };
-                var labels = new[] { w.StepLabelCol1, w.StepLabelCol2, w.StepLabelCol3, w.StepLabelCol4 };
+                var borders = new[] { window.Step1Border, window.Step2Border, window.Step3Border, window.Step4Border };
+                var labels = new[] { window.StepLabelCol1, window.StepLabelCol2, window.StepLabelCol3, window.StepLabelCol4 };
                 for (int n = 1; n <= 4; n++)
                 {
                     string look = n < step ? "Success" : n > step ? "" : value.ToString().Substring(6);
@@ -52,7 +52,7 @@ namespace HDTGUI
                     borders[n - 1].BorderThickness = new Thickness(2);
                     borders[n - 1].IsEnabled = n <= step;
                 }
-                w.SendButton.IsEnabled = value == State.Step4_Active || value == State.Step4_Error;
+                window.SendButton.IsEnabled = value == State.Step4_Active || value == State.Step4_Error;
             }
         }
 
