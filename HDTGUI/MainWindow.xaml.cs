@@ -258,7 +258,6 @@ namespace HDTGUI
             };
             deviceComboBoxRefreshItem.Click += RefreshDevices_Click;
 
-            var clubComboBox = this.FindName("ClubComboBox") as ComboBox;
             var clubItems = new SendShotInfo.Club[] {
                 SendShotInfo.Club.Driver,
                 SendShotInfo.Club.Wood,
@@ -269,7 +268,7 @@ namespace HDTGUI
             };
             foreach (var club in clubItems)
             {
-                clubComboBox.Items.Add(new ComboBoxDeviceItem
+                ClubComboBox.Items.Add(new ComboBoxDeviceItem
                 {
                     DeviceSerialNumber = club.ToString(),
                 });
@@ -376,7 +375,7 @@ namespace HDTGUI
         // Handles all UI changes and visual updates through State change
         private bool SafeAdvanceVisualState(State state)
         {
-            Logger.Debug($"    UI: StateTransition: {visuals.CurrentState.ToString()}-->{state.ToString()}");
+            Logger.Debug($"    UI: StateTransition: {visuals.CurrentState}-->{state}");
 
             try
             {
@@ -486,7 +485,7 @@ namespace HDTGUI
                 }
                 else
                 {
-                    currentContainer.ContentText = $"Error {((int)initHttpStatus)} encountered";
+                    currentContainer.ContentText = $"Error {(int)initHttpStatus} encountered";
                     visuals.SetDiagnosticTextColor(BlockColors.BlockColorError, currentContainer);
                     success = false;
                     if (initHttpStatus == HttpStatusCode.NotFound)
@@ -808,7 +807,7 @@ namespace HDTGUI
                         failureMsg = "Error posting the shot to the Internet";
                         break;
                     default:
-                        failureMsg = $"Request failed with code {resp.ToString()}";
+                        failureMsg = $"Request failed with code {resp}";
                         break;
                 }
             }
