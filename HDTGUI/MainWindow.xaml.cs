@@ -275,7 +275,7 @@ namespace HDTGUI
             }
         }
 
-        // Error handling func to get the error in devie user's face
+        // Error handling func to get the error in device user's face
         private void ShowError(string text)
         {
             NotificationBorder.Dispatcher.Invoke(() =>
@@ -841,7 +841,7 @@ namespace HDTGUI
             SendStackPanel.Dispatcher.Invoke(() =>
             {
                 SendStackPanel.Children.Remove(SendShotImage);
-                SendLabel.Content = "Send Shot"; // Reset back to no sanding
+                SendLabel.Content = "Send Shot"; // Reset back to no sending
                 SendLabel.Style = FindResource("SendButtonText") as Style;
             });
         }
