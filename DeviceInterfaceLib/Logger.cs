@@ -23,13 +23,13 @@ namespace DeviceInterfaceLib
 
 		static Logger()
 		{
-			string commonApplicationData = Logger.Path();
+			string logDirectory = Logger.Path();
 
-			if (!Directory.Exists(commonApplicationData))
+			if (!Directory.Exists(logDirectory))
 			{
-				Directory.CreateDirectory(commonApplicationData);
+				Directory.CreateDirectory(logDirectory);
 			}
-		    m_file_name = System.IO.Path.Combine(commonApplicationData, "HDT" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".log");
+		    m_file_name = System.IO.Path.Combine(logDirectory, "HDT" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".log");
 
 		    string version = FileVersionInfo.GetVersionInfo(Assembly.GetEntryAssembly().Location).ProductVersion;
 		    string title = Assembly.GetEntryAssembly().GetName().Name;

@@ -83,7 +83,7 @@ namespace DeviceInterfaceLib
                     m_connectedDevice.OnShotData += this.ShotDataHandler;
                     m_connectedDevice.OnPictureData += this.PicDataHandler;
                     m_connectedDevice.OnDisconnect += this.DisconnectHandler;
-                    m_connectedDevice.OnFwUpgadeComplete += this.FwUpgradeComplete;
+                    m_connectedDevice.OnFwUpgradeComplete += this.FwUpgradeComplete;
                     m_connectedDevice.OnLogFile += this.LogFileHandler;
                     m_connectedDevice.OnDeviceAsserted += this.DeviceAssertionHandler;
                     m_connectedDevice.OnUnknownMessageReceived += this.UnknownMessageHandler;
@@ -135,7 +135,7 @@ namespace DeviceInterfaceLib
                 m_connectedDevice.OnShotData -= this.ShotDataHandler;
                 m_connectedDevice.OnPictureData -= this.PicDataHandler;
                 m_connectedDevice.OnDisconnect -= this.DisconnectHandler;
-                m_connectedDevice.OnFwUpgadeComplete -= this.FwUpgradeComplete;
+                m_connectedDevice.OnFwUpgradeComplete -= this.FwUpgradeComplete;
                 m_connectedDevice.OnLogFile -= this.LogFileHandler;
                 m_connectedDevice.OnDeviceAsserted -= this.DeviceAssertionHandler;
                 m_connectedDevice.OnUnknownMessageReceived -= this.UnknownMessageHandler;
@@ -161,7 +161,7 @@ namespace DeviceInterfaceLib
             return m_connectedDevice?.IsDev();
         }
 
-        public TrackerStatusData GetTackerStatus()
+        public TrackerStatusData GetTrackerStatus()
         {
             return m_connectedDevice?.GetTrackerStatus();
         }
@@ -1185,10 +1185,10 @@ namespace DeviceInterfaceLib
             {
                 var startInd = i * chunkSize;
                 var dataSize = Math.Min(data.Length - startInd, chunkSize);
-                var actualChunkSize = new byte[dataSize];
+                var chunk = new byte[dataSize];
 
-                Array.Copy(data, startInd, actualChunkSize, 0, dataSize);
-                chunks.Add(actualChunkSize);
+                Array.Copy(data, startInd, chunk, 0, dataSize);
+                chunks.Add(chunk);
             }
             return chunks;
         }
@@ -1197,13 +1197,13 @@ namespace DeviceInterfaceLib
         {
             var messageIdHex = Convert.ToString((int)e.Type(), 16);
             int msgSize = (int)e.SizeFromHeader();
-            var chunk = Chunk(e.Data()[6..(6 + msgSize)]);
+            var chunks = Chunk(e.Data()[6..(6 + msgSize)]);
 
             StringBuilder builder = new StringBuilder();
             builder.Append("Received unknown message:\nid: ");
             builder.Append(messageIdHex);
             builder.Append("\ndata:\n");
-            foreach (var chunkRow in chunk)
+            foreach (var chunkRow in chunks)
             {
                 var hexSingleLine = BitConverter.ToString(chunkRow).Replace("-", string.Empty);
                 builder.Append(hexSingleLine);

@@ -46,7 +46,7 @@ namespace HDTConsole
             Add("docket", "docket: the device's docket", () => proxy_.GetDocket());
             Add("usage", "usage: flash and shot counters", () => proxy_.GetUsage());
             Add("connections", "connections: open connections per port", () => proxy_.GetOpenConnections());
-            Add("trackerstatus", "trackerstatus: tracker and DSP status", () => proxy_.GetTackerStatus());
+            Add("trackerstatus", "trackerstatus: tracker and DSP status", () => proxy_.GetTrackerStatus());
             Add("trackmode", "trackmode: current, enabled and supported games", () => proxy_.GetTrackMode());
             Add("get", "get <club|putting|alignment|apipa|boot|dhcp|radio|sleep|widespin|keyboard|handedness|logmode>: reads a mode", GetMode);
             Add("set", "set <club|putting|alignment|apipa|boot|dhcp|radio|sleep|widespin|keyboard> <on|off>, set handedness <right|left>, set logmode <1-3>, set wifichannel <n>, set locale <country> <timezone>, set autoshotsave <on|off>: sets a mode", SetMode);

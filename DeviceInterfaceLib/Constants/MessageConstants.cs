@@ -82,7 +82,7 @@ namespace DeviceInterfaceLib.Constants
 
         public const int CARRY_MSG_CARRY_OFFSET = 8;
 
-        public const int CLUB_SPPED_OFFSET = 8;
+        public const int CLUB_SPEED_OFFSET = 8;
 
         public const int GCQ_FW_FILE_REQ_MSG_OVRHEAD = 5;
         public const int KEY_BLOB_HDR_SZ = 8;

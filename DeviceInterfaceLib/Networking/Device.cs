@@ -19,7 +19,7 @@ namespace DeviceInterfaceLib.Networking
 
         private volatile bool requestCompleted_ = true;
         private volatile bool commandSupported_ = true;
-        private volatile ushort unsuppotedMsgId_ = 0xffff;
+        private volatile ushort unsupportedMsgId_ = 0xffff;
         private volatile bool pingGood_ = true;
         private volatile bool isLive_ = true;
         private volatile bool closing_ = false;
@@ -66,7 +66,7 @@ namespace DeviceInterfaceLib.Networking
         private volatile DeviceInterfaceLib.Constants.ResponseCode setHandednessResult_ = ResponseCode.ERROR;
         private DeviceInterfaceLib.Structures.AltimeterData altimeter_ = new AltimeterData();
         private DeviceInterfaceLib.Structures.HitZoneData hitZone_ = new HitZoneData();
-        private DeviceInterfaceLib.Structures.TrackingStatus TrackingStatus = new TrackingStatus();
+        private DeviceInterfaceLib.Structures.TrackingStatus trackingStatus_ = new TrackingStatus();
         private volatile ResetData resetValue_ = new ResetData();
         private WifiStatusData wifi_ = new WifiStatusData();
         Dictionary<string, string> wifiInfo_ = new Dictionary<string, string>();
@@ -83,7 +83,7 @@ namespace DeviceInterfaceLib.Networking
         private volatile DeviceInterfaceLib.Constants.ResponseCode setDhcpMonCode_ = ResponseCode.ERROR;
         private volatile DeviceInterfaceLib.Constants.ResponseCode setRadioCode_ = ResponseCode.ERROR;
         private volatile DeviceInterfaceLib.Constants.ResponseCode setSleepCode_ = ResponseCode.ERROR;
-        private volatile DeviceInterfaceLib.Constants.ResponseCode setWidespinCode__ = ResponseCode.ERROR;
+        private volatile DeviceInterfaceLib.Constants.ResponseCode setWidespinCode_ = ResponseCode.ERROR;
         private volatile DeviceInterfaceLib.Constants.ResponseCode setKeyboardLockCode_ = ResponseCode.ERROR;
         private volatile DeviceInterfaceLib.Constants.ResponseCode setWifiCode_ = ResponseCode.ERROR;
         private volatile DeviceInterfaceLib.Constants.ResponseCode setCommConfigCode_ = ResponseCode.ERROR;
@@ -165,7 +165,7 @@ namespace DeviceInterfaceLib.Networking
 
         protected virtual void FwUpgradeComplete(FwUpgradeArgs e)
         {
-            OnFwUpgadeComplete?.Invoke(this, e);
+            OnFwUpgradeComplete?.Invoke(this, e);
             CancelLongCmd();
         }
 
@@ -208,7 +208,7 @@ namespace DeviceInterfaceLib.Networking
         public event EventHandler<StatusDataArgs> OnStatusData;
         public event EventHandler<SavedShotArgs> OnShotData;
         public event EventHandler<GetPictureArgs> OnPictureData;
-        public event EventHandler<FwUpgradeArgs> OnFwUpgadeComplete;
+        public event EventHandler<FwUpgradeArgs> OnFwUpgradeComplete;
         public event EventHandler<GetLogFileArgs> OnLogFile;
         public event EventHandler<DeviceAssertedArgs> OnDeviceAsserted;
         public event EventHandler<Message> OnUnknownMessageReceived;
@@ -670,7 +670,7 @@ namespace DeviceInterfaceLib.Networking
 
         internal bool SetWidespinMode(bool enable)
         {
-            return SendRequest(new SetWidespinModeMessage(enable)) && (setWidespinCode__ == ResponseCode.OK);
+            return SendRequest(new SetWidespinModeMessage(enable)) && (setWidespinCode_ == ResponseCode.OK);
         }
 
         internal bool SetKeyboardLock(bool locked)
@@ -832,7 +832,7 @@ namespace DeviceInterfaceLib.Networking
         {
             GetTrackModeMessage message = new GetTrackModeMessage();
             SendRequest(message);
-            return TrackingStatus;
+            return trackingStatus_;
         }
 
         public void GetLogFile(byte file_to_get, int timeout_sec = 20)
@@ -978,10 +978,10 @@ namespace DeviceInterfaceLib.Networking
             {
                 Thread.Sleep(50);
 
-                if (unsuppotedMsgId_ == msg.Type())
+                if (unsupportedMsgId_ == msg.Type())
                 {
                     commandSupported_ = false;
-                    unsuppotedMsgId_ = 0xffff;
+                    unsupportedMsgId_ = 0xffff;
                 }
             }
 
@@ -1115,7 +1115,7 @@ namespace DeviceInterfaceLib.Networking
 
         internal void PopulateHitZoneFromDevice()
         {
-            var deviceAssertionMessageThread = new Thread(() =>
+            var hitZoneThread = new Thread(() =>
             {
                 try
                 {
@@ -1133,7 +1133,7 @@ namespace DeviceInterfaceLib.Networking
                 {
                 }
             });
-            deviceAssertionMessageThread.Start();
+            hitZoneThread.Start();
         }
 
         internal virtual void CloseProtocol()
@@ -1246,7 +1246,7 @@ namespace DeviceInterfaceLib.Networking
             {
                 NotSupportedMessage nsm = new NotSupportedMessage(msg.Data());
                 Logger.LogLine(String.Format("Got unsupported msg from device: 0x{0:X}", nsm.UnsupportedMessageID));
-                unsuppotedMsgId_ = nsm.UnsupportedMessageID;
+                unsupportedMsgId_ = nsm.UnsupportedMessageID;
             }
             else if (msg.Type() == new GetAltimeterResponse().Type())
             {
@@ -1421,7 +1421,7 @@ namespace DeviceInterfaceLib.Networking
             {
                 Logger.Debug("DEVICE: Get Track Mode Response");
                 GetTrackModeResponse response = new GetTrackModeResponse(msg.Data());
-                TrackingStatus = response.TrackingStatus;
+                trackingStatus_ = response.TrackingStatus;
                 requestCompleted_ = true;
             }
             else if (msg.Type() == new SetTrackModeResponse().Type())
@@ -1652,8 +1652,8 @@ namespace DeviceInterfaceLib.Networking
             }
             else if (msg.Type() == new SetWidespinModeResponse().Type())
             {
-                setWidespinCode__ = new SetWidespinModeResponse(msg.Data()).ResponseCode;
-                Logger.Debug("DEVICE: Set widespin Mode Result = " + setWidespinCode__.ToString());
+                setWidespinCode_ = new SetWidespinModeResponse(msg.Data()).ResponseCode;
+                Logger.Debug("DEVICE: Set widespin Mode Result = " + setWidespinCode_.ToString());
                 requestCompleted_ = true;
             }
             else if (msg.Type() == new SetKeyboardModeResponse().Type())
