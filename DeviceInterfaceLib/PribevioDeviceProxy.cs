@@ -207,8 +207,8 @@ namespace DeviceInterfaceLib
             var deviceProxyRes = m_connectedDevice?.GetSleepMode();
             switch (deviceProxyRes)
             {
-                case 2: return true;
-                case 1: return false;
+                case MessageConstants.SLEEP_MODE_ON: return true;
+                case MessageConstants.SLEEP_MODE_OFF: return false;
             }
             return null;
         }
@@ -247,12 +247,12 @@ namespace DeviceInterfaceLib
 
         public ResponseCode PingDsp()
         {
-            return m_connectedDevice?.PingDsp(1) ?? ResponseCode.DEVICE_DISCONNECTED;
+            return m_connectedDevice?.PingDsp(MessageConstants.PING_DEST_DSP) ?? ResponseCode.DEVICE_DISCONNECTED;
         }
 
         public ResponseCode PingFpga()
         {
-            return m_connectedDevice?.PingDsp(2) ?? ResponseCode.DEVICE_DISCONNECTED;
+            return m_connectedDevice?.PingDsp(MessageConstants.PING_DEST_FPGA) ?? ResponseCode.DEVICE_DISCONNECTED;
         }
 
         public UsageData GetUsage()
@@ -315,8 +315,8 @@ namespace DeviceInterfaceLib
                                 {
                                     if (cam.FullFrame)
                                     {
-                                        cam.Window.Height = 2048;
-                                        cam.Window.Width = 2592;
+                                        cam.Window.Height = Constants.Constants.cameraMaxHeight;
+                                        cam.Window.Width = Constants.Constants.cameraMaxWidth;
                                     }
 
                                     m_lastPicture.fileName = fName;
@@ -405,8 +405,8 @@ namespace DeviceInterfaceLib
                                     if (cam.FullFrame)
                                     {
                                         // We can't trust m_lastPicture.window, it contains incorrect value
-                                        cam.Window.Height = 2048;
-                                        cam.Window.Width = 2592;
+                                        cam.Window.Height = Constants.Constants.cameraMaxHeight;
+                                        cam.Window.Width = Constants.Constants.cameraMaxWidth;
                                     }
 
                                     m_lastPicture.fileName = fName;
@@ -788,7 +788,7 @@ namespace DeviceInterfaceLib
                 m_shot_data.status = ResponseCode.OK;
                 switch (shotType)
                 {
-                    case 1:
+                    case MessageConstants.SHOT_TYPE_CLUB:
                         m_shot_data.fileExt = ".CLUB";
                         break;
                     default:
@@ -834,7 +834,7 @@ namespace DeviceInterfaceLib
 
         public int GetTemperature()
         {
-            return m_connectedDevice?.GetTemperature() ?? int.MinValue;
+            return m_connectedDevice?.GetTemperature() ?? MessageConstants.INVALID_TEMP;
         }
 
         public Dictionary<string, string> GetWifiInfo()
@@ -1129,7 +1129,7 @@ namespace DeviceInterfaceLib
             {
                 return ResponseCode.INVALID_PARAM;
             }
-            else if (response == 240u)
+            else if (response == MessageConstants.MODE_FAILED)
             {
                 return ResponseCode.HOST_TIMEOUT;
             }
@@ -1197,7 +1197,7 @@ namespace DeviceInterfaceLib
         {
             var messageIdHex = Convert.ToString((int)e.Type(), 16);
             int msgSize = (int)e.SizeFromHeader();
-            var chunks = Chunk(e.Data()[6..(6 + msgSize)]);
+            var chunks = Chunk(e.Data()[Message.HeaderSize..(Message.HeaderSize + msgSize)]);
 
             StringBuilder builder = new StringBuilder();
             builder.Append("Received unknown message:\nid: ");
@@ -1214,8 +1214,8 @@ namespace DeviceInterfaceLib
 
         private static bool? ConvertNullableMode(byte? input)
         {
-            if (input == 1) return true;
-            if (input == 0) return false;
+            if (input == MessageConstants.MODE_ENABLED) return true;
+            if (input == MessageConstants.MODE_DISABLED) return false;
             return null;
         }
     }

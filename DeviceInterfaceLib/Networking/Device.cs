@@ -19,7 +19,7 @@ namespace DeviceInterfaceLib.Networking
 
         private volatile bool requestCompleted_ = true;
         private volatile bool commandSupported_ = true;
-        private volatile ushort unsupportedMsgId_ = 0xffff;
+        private volatile ushort unsupportedMsgId_ = (ushort)MessageType.INVALID_MSG_ID;
         private volatile bool pingGood_ = true;
         private volatile bool isLive_ = true;
         private volatile bool closing_ = false;
@@ -31,15 +31,15 @@ namespace DeviceInterfaceLib.Networking
         private volatile bool setTrackModeSuccess_ = false;
         private volatile uint setClubModeResult_ = 2;
         private volatile uint setPuttingModeResult_ = 2;
-        private volatile int temperature_ = Int32.MinValue;
+        private volatile int temperature_ = MessageConstants.INVALID_TEMP;
         private volatile bool clubModeEnabled_ = false;
-        private volatile byte isApipaEnabled_ = 0xf0;
-        private volatile byte isSleepEnabled_ = 0xf0;
-        private volatile byte isWideSpinEnabled_ = 0xf0;
-        private volatile byte isBootModeImmediate_ = 0xf0;
-        private volatile byte isDhcpMonEnabled_ = 0xf0;
-        private volatile byte isRadioEnabled_ = 0xf0;
-        private volatile byte isAlignmentStickEnabled_ = 0xf0;
+        private volatile byte isApipaEnabled_ = MessageConstants.MODE_FAILED;
+        private volatile byte isSleepEnabled_ = MessageConstants.MODE_FAILED;
+        private volatile byte isWideSpinEnabled_ = MessageConstants.MODE_FAILED;
+        private volatile byte isBootModeImmediate_ = MessageConstants.MODE_FAILED;
+        private volatile byte isDhcpMonEnabled_ = MessageConstants.MODE_FAILED;
+        private volatile byte isRadioEnabled_ = MessageConstants.MODE_FAILED;
+        private volatile byte isAlignmentStickEnabled_ = MessageConstants.MODE_FAILED;
         private volatile bool variablePingGood_;
         private bool isDev_ = false;
         private const int RequestAttempts_ = 100;
@@ -536,54 +536,54 @@ namespace DeviceInterfaceLib.Networking
             if (SendRequest(new GetPuttingModeMessage()))
                 return Convert.ToByte(isPuttingEnabled_);
             else
-                return 0xf0;
+                return MessageConstants.MODE_FAILED;
         }
 
         internal byte GetAlignmentStickMode()
         {
-            isAlignmentStickEnabled_ = 0xf0;
+            isAlignmentStickEnabled_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetAlignmentStickModeMessage());
             return isAlignmentStickEnabled_;
         }
 
         internal byte GetApipaMode()
         {
-            isApipaEnabled_ = 0xf0;
+            isApipaEnabled_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetApipaModeMessage());
             return isApipaEnabled_;
         }
 
         internal byte GetBootMode()
         {
-            isBootModeImmediate_ = 0xf0;
+            isBootModeImmediate_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetBootModeMessage());
             return isBootModeImmediate_;
         }
 
         internal byte GetDhcpMon()
         {
-            isDhcpMonEnabled_ = 0xf0;
+            isDhcpMonEnabled_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetDhcpMonitorMessage());
             return isDhcpMonEnabled_;
         }
 
         internal byte GetRadioMode()
         {
-            isRadioEnabled_ = 0xf0;
+            isRadioEnabled_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetRadioModeMessage());
             return isRadioEnabled_;
         }
 
         internal byte GetSleepMode()
         {
-            isSleepEnabled_ = 0xf0;
+            isSleepEnabled_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetSleepModeMessage());
             return isSleepEnabled_;
         }
 
         internal byte GetWideSpinMode()
         {
-            isWideSpinEnabled_ = 0xf0;
+            isWideSpinEnabled_ = MessageConstants.MODE_FAILED;
             SendRequest(new GetWidespinModeMessage());
             return isWideSpinEnabled_;
         }
@@ -639,7 +639,7 @@ namespace DeviceInterfaceLib.Networking
 
         public bool SetBootMode(bool bmImmediate)
         {
-            SetBootModeMessage message = new SetBootModeMessage(bmImmediate ? (byte)1 : (byte)0);
+            SetBootModeMessage message = new SetBootModeMessage(bmImmediate ? MessageConstants.BOOT_MODE_IMMEDIATE : MessageConstants.BOOT_MODE_PUSH_BTN);
             return SendRequest(message) && (setBootModeCode_ != ResponseCode.ERROR);
         }
 
@@ -792,14 +792,14 @@ namespace DeviceInterfaceLib.Networking
             }
             setCommConfigCode_ = ResponseCode.HOST_TIMEOUT;
             byte[] msg = req.Data();
-            int msg_len = msg.Length - 6;
+            int msg_len = msg.Length - Message.HeaderSize;
             byte[] plaintext = new byte[msg_len];
-            Buffer.BlockCopy(msg, 6, plaintext, 0, msg_len);
+            Buffer.BlockCopy(msg, Message.HeaderSize, plaintext, 0, msg_len);
             byte[] encr_data = diffieHellman.EncryptGCQ(deviceKey, plaintext);
             Message data = new Message();
-            data.Initialize((ushort)(req.Type() | 0x8000), (uint)encr_data.Length);
+            data.Initialize((ushort)(req.Type() | Message.Encrypted), (uint)encr_data.Length);
 
-            Buffer.BlockCopy(encr_data, 0, data.Data(), 6, (int)encr_data.Length);
+            Buffer.BlockCopy(encr_data, 0, data.Data(), Message.HeaderSize, encr_data.Length);
 
             SendRequest(data);
             LongCmdTimeout(30);
@@ -816,7 +816,7 @@ namespace DeviceInterfaceLib.Networking
         {
             SetPuttingModeMessage message = new SetPuttingModeMessage();
             message.IsPuttingEnabled = isPuttingEnabled;
-            return SendRequest(message) ? setPuttingModeResult_ : (uint)0xf0;
+            return SendRequest(message) ? setPuttingModeResult_ : MessageConstants.MODE_FAILED;
         }
 
         public bool SetTrackMode(TrackingMode mode)
@@ -866,7 +866,7 @@ namespace DeviceInterfaceLib.Networking
                 return Convert.ToByte(clubModeEnabled_);
             }
 
-            return 0xf0;
+            return MessageConstants.MODE_FAILED;
         }
 
         public void StopTracker()
@@ -914,7 +914,7 @@ namespace DeviceInterfaceLib.Networking
 
         public int GetTemperature()
         {
-            temperature_ = Int32.MinValue;
+            temperature_ = MessageConstants.INVALID_TEMP;
             SendRequest(new GetTemperatureMessage());
             return temperature_;
         }
@@ -981,7 +981,7 @@ namespace DeviceInterfaceLib.Networking
                 if (unsupportedMsgId_ == msg.Type())
                 {
                     commandSupported_ = false;
-                    unsupportedMsgId_ = 0xffff;
+                    unsupportedMsgId_ = (ushort)MessageType.INVALID_MSG_ID;
                 }
             }
 
@@ -1186,7 +1186,7 @@ namespace DeviceInterfaceLib.Networking
                 dataBuild_ = substr(dataBuild_, (int)(msgDataSize + minMsgSize), (int)size);
                 bytesReceived = (UInt32)(dataBuild_.Length);
 
-                if ((msg.Type() & 0x8000) != 0)
+                if ((msg.Type() & Message.Encrypted) != 0)
                 {
                     // decrypt
                     try
@@ -1194,13 +1194,13 @@ namespace DeviceInterfaceLib.Networking
                         byte[] encrypted = new byte[(int)msg.SizeFromHeader()];
                         Buffer.BlockCopy(msg.Data(), Message.HeaderSize, encrypted, 0, (int)msg.SizeFromHeader());
 
-                        UInt16 msgId = (UInt16)(msg.Type() & 0x7fff);
+                        UInt16 msgId = (UInt16)(msg.Type() & Message.EncryptedMask);
 
                         byte[] decryptedData = diffieHellman.DecryptGCQ(devicePublicKey_, encrypted);
                         int decryptedLen = decryptedData.Length;
                         byte[] decryptedMessage = new byte[Message.HeaderSize + decryptedLen];
-                        Buffer.BlockCopy(BitConverter.GetBytes(msgId), 0, decryptedMessage, 0, 2);
-                        Buffer.BlockCopy(BitConverter.GetBytes(decryptedLen), 0, decryptedMessage, 2, 4);
+                        Buffer.BlockCopy(BitConverter.GetBytes(msgId), 0, decryptedMessage, Message.HeaderTypeOffset, Message.HeaderTypeSize);
+                        Buffer.BlockCopy(BitConverter.GetBytes(decryptedLen), 0, decryptedMessage, Message.HeaderSizeOffset, Message.HeaderSizeSize);
                         Buffer.BlockCopy(decryptedData, 0, decryptedMessage, Message.HeaderSize, decryptedLen);
                         msg = new Message(decryptedMessage);
                     }
@@ -1259,7 +1259,7 @@ namespace DeviceInterfaceLib.Networking
             {
                 GetTemperatureResponse response = new GetTemperatureResponse(msg.Data());
                 temperature_ = response.GetTemperatureC();
-                Logger.Debug("DEVICE: Temperature Sent: " + (temperature_ == Int32.MinValue ? "FAIL" : temperature_.ToString()));
+                Logger.Debug("DEVICE: Temperature Sent: " + (temperature_ == MessageConstants.INVALID_TEMP ? "FAIL" : temperature_.ToString()));
                 requestCompleted_ = true;
             }
             else if (msg.Type() == new GetAccelerometerResponsne().Type())
@@ -1586,7 +1586,7 @@ namespace DeviceInterfaceLib.Networking
                 requestCompleted_ = true;
                 Logger.Debug("DEVICE: Got device cloud exchange");
             }
-            else if (msg.Type() == 0x124E)
+            else if (msg.Type() == (ushort)MessageType.GET_COMMUNICATION_CONFIG_RSP)
             {
                 GetCommunicationConfigResponse response = new GetCommunicationConfigResponse(msg.Data());
                 wifiInfo_ = LicenseAPI.parseJSON(response.Json);

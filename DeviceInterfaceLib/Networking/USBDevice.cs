@@ -69,7 +69,7 @@ namespace DeviceInterfaceLib.Networking
                 if (!(IsConnected())) { return; }
                 // Calculate the number of packets we need to send... 57 is the payload we can send in one package
                 uint len = (uint)message.SizeFromHeader() + hdr;
-                uint payload_len = 64 - 1 - hdr;  // 57
+                uint payload_len = bufferLen_ - 1 - hdr;  // 57
                 uint packetnum = (len + payload_len - 1) / payload_len;
                 int current_pos = 0;
                 byte[] dt = message.Data();
@@ -91,7 +91,7 @@ namespace DeviceInterfaceLib.Networking
                         // First byte is the reportID_
                         data[0] = reportID_;
                         Message content = new Message(); // Use the Message class as a letter that contains the undefined packet that we are sending...
-                        content.Initialize(0xF00D, (uint)i); // 0xF00D is combined with the packet index
+                        content.Initialize(Message.MultiPacket, (uint)i); // 0xF00D is combined with the packet index
                         Buffer.BlockCopy(content.Data(), 0, data, 1, (int)hdr);  // should have a length of hdr...  (6)
                         var curlen = (uint)((len - (uint)current_pos) < payload_len ? (len - current_pos) : payload_len); // Unless we are at the edge of our package, we have a payload length of 57
                         Buffer.BlockCopy(dt, current_pos, data, (int)(1 + hdr), (int)curlen); //copy the data in over... this leaves leftover trash from the original packages...
@@ -134,7 +134,7 @@ namespace DeviceInterfaceLib.Networking
                     {
                         UInt16 type = response.Type();
                         int packetnum = (int)response.SizeFromHeader();  // for F00D packetnum is on the SizeFromHeader..
-                        if (type == 0xF00D)  // true is that this is a packet portion and there are more to come...
+                        if (type == Message.MultiPacket)  // true is that this is a packet portion and there are more to come...
                         {
                             if (packetnum != packetnum_ + 1)
                             {
@@ -143,14 +143,14 @@ namespace DeviceInterfaceLib.Networking
                             packetnum_ = packetnum;
                             // ------------------------------------
                             byte[] data = response.Data();
-                            data = substr(data, 6, data.Length - 6);
+                            data = substr(data, Message.HeaderSize, data.Length - Message.HeaderSize);
                             multibuild_ = concat(multibuild_, data);
                             var respI = new Message(multibuild_);
                             uint verifylen = respI.SizeFromHeader();
                             byte[] temp = substr(multibuild_, 6, multibuild_.Length - 6); //remove the Header
-                            if (respI.SizeFromHeader() + 6 <= multibuild_.Length)
+                            if (respI.SizeFromHeader() + Message.HeaderSize <= multibuild_.Length)
                             {
-                                multibuild_ = substr(multibuild_, 0, (int)verifylen + 6); // Trim the padding off the end of the packet (put back the header...)
+                                multibuild_ = substr(multibuild_, 0, (int)verifylen + Message.HeaderSize); // Trim the padding off the end of the packet (put back the header...)
                                 respI = new Message(multibuild_);
                                 DataReceivedHandler(this, new DataReceivedArgs(respI));
                             }
@@ -158,7 +158,7 @@ namespace DeviceInterfaceLib.Networking
                         else
                         {
                             byte[] data = response.Data();
-                            data = substr(data, 0, (int)response.SizeFromHeader() + 6); // Trim the padding on the end
+                            data = substr(data, 0, (int)response.SizeFromHeader() + Message.HeaderSize); // Trim the padding on the end
                             response = new Message(data);  // The conversion of byte -> message will get rid of any buffer stuff
 
                             DataReceivedHandler(this, new DataReceivedArgs(response));
