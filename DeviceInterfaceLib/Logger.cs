@@ -122,8 +122,7 @@ namespace DeviceInterfaceLib
 
 		public static string Path()
 		{
-			var logPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DeviceVendor", "HDT", LOG_DIR);
-			return logPath;
+			return System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "DeviceVendor", "HDT", LOG_DIR);
 		}
 	}
 }

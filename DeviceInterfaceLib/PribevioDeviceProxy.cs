@@ -1195,7 +1195,7 @@ namespace DeviceInterfaceLib
 
         private void UnknownMessageHandler(object sender, Message e)
         {
-            var messageIdHex = Convert.ToString((int)e.Type(), 16);
+            var messageIdHex = Convert.ToString(e.Type(), 16);
             int msgSize = (int)e.SizeFromHeader();
             var chunks = Chunk(e.Data()[Message.HeaderSize..(Message.HeaderSize + msgSize)]);
 

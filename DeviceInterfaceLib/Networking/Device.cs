@@ -1164,7 +1164,7 @@ namespace DeviceInterfaceLib.Networking
             var data = message.Data();
             dataBuild_ = concat(dataBuild_, data);
             UInt32 bytesReceived = (UInt32)(dataBuild_.Length);
-            UInt32 minMsgSize = (UInt32)Message.HeaderSize;
+            UInt32 minMsgSize = Message.HeaderSize;
 
             while (dataBuild_.Length > 0)
             {
@@ -1217,8 +1217,6 @@ namespace DeviceInterfaceLib.Networking
 
         internal void Process(Message msg)
         {
-            msg.Type();
-
             isLive_ = true;
             if (sendingRawMessage_)
             {

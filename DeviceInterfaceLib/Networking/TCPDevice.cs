@@ -116,7 +116,7 @@ namespace DeviceInterfaceLib.Networking
                     await stream.ReadExactlyAsync(header, cts.Token);
                     var response = new byte[Message.HeaderSize + new Message(header).SizeFromHeader()];
                     header.CopyTo(response, 0);
-                    await stream.ReadExactlyAsync(response.AsMemory((int)Message.HeaderSize), cts.Token);
+                    await stream.ReadExactlyAsync(response.AsMemory(Message.HeaderSize), cts.Token);
                     if (new Message(response).Type() != new GetDeviceInfoResponse().Type())
                     {
                         return null;

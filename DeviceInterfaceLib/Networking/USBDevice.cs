@@ -68,7 +68,7 @@ namespace DeviceInterfaceLib.Networking
             {
                 if (!(IsConnected())) { return; }
                 // Calculate the number of packets we need to send... 57 is the payload we can send in one package
-                uint len = (uint)message.SizeFromHeader() + hdr;
+                uint len = message.SizeFromHeader() + hdr;
                 uint payload_len = bufferLen_ - 1 - hdr;  // 57
                 uint packetnum = (len + payload_len - 1) / payload_len;
                 int current_pos = 0;
@@ -147,7 +147,6 @@ namespace DeviceInterfaceLib.Networking
                             multibuild_ = concat(multibuild_, data);
                             var respI = new Message(multibuild_);
                             uint verifylen = respI.SizeFromHeader();
-                            byte[] temp = substr(multibuild_, 6, multibuild_.Length - 6); //remove the Header
                             if (respI.SizeFromHeader() + Message.HeaderSize <= multibuild_.Length)
                             {
                                 multibuild_ = substr(multibuild_, 0, (int)verifylen + Message.HeaderSize); // Trim the padding off the end of the packet (put back the header...)
@@ -185,7 +184,7 @@ namespace DeviceInterfaceLib.Networking
             // Find all the devices with our pid and vid
             foreach (var pid in pids)
             {
-                var devices = loader.GetDevices(usbVID_, (int?)pid);
+                var devices = loader.GetDevices(usbVID_, pid);
 
                 foreach (var dev in devices)
                 {
