@@ -5,21 +5,21 @@ namespace DeviceInterfaceLib.Messages
 {
 
     /* ---------------------------------------------------------
-     * GetAccelerometerResponsne
+     * GetAccelerometerResponse
      * 
      * GCHawk message for receiving accelerometer data
      */
 
-    internal class GetAccelerometerResponsne : Message
+    internal class GetAccelerometerResponse : Message
     {
         AccelerometerData m_data = new AccelerometerData();
 
-        public GetAccelerometerResponsne()
+        public GetAccelerometerResponse()
         {
             Initialize(4649, 0);
         }
 
-        public GetAccelerometerResponsne(byte[] rcvd_data) : base(rcvd_data)
+        public GetAccelerometerResponse(byte[] rcvd_data) : base(rcvd_data)
         {
             int i = 6;
 

@@ -1260,9 +1260,9 @@ namespace DeviceInterfaceLib.Networking
                 Logger.Debug("DEVICE: Temperature Sent: " + (temperature_ == MessageConstants.INVALID_TEMP ? "FAIL" : temperature_.ToString()));
                 requestCompleted_ = true;
             }
-            else if (msg.Type() == new GetAccelerometerResponsne().Type())
+            else if (msg.Type() == new GetAccelerometerResponse().Type())
             {
-                GetAccelerometerResponsne response = new GetAccelerometerResponsne(msg.Data());
+                GetAccelerometerResponse response = new GetAccelerometerResponse(msg.Data());
                 accelerometer_ = response.GetAccelData();
                 Logger.Debug("DEVICE: Accelerometer Sent: " + accelerometer_.ToString());
                 requestCompleted_ = true;
