@@ -16,7 +16,7 @@ namespace DeviceInterfaceLib.Messages
 
         public GetAccelerometerResponse()
         {
-            Initialize(4649, 0);
+            Initialize((ushort)Constants.MessageType.GET_ACCELEROMETER_DATA_RSP, 0);
         }
 
         public GetAccelerometerResponse(byte[] rcvd_data) : base(rcvd_data)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetAlignmentStickModeMessage()
                 : this(null)
         {
-            Initialize(279, 0);
+            Initialize((ushort)Constants.MessageType.GET_ALIGNMENT_STICK_MODE_REQ, 0);
         }
 
         public GetAlignmentStickModeMessage(byte[] bytes)

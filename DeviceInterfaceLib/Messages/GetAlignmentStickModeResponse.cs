@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetAlignmentStickModeResponse()
                 : this(null)
         {
-            Initialize(4375, 1);
+            Initialize((ushort)Constants.MessageType.GET_ALIGNMENT_STICK_MODE_RSP, 1);
         }
 
         public GetAlignmentStickModeResponse(byte[] bytes)

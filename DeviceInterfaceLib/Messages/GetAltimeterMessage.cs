@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetAltimeterMessage()        
             : this(null)
         {
-            Initialize(528, 0);
+            Initialize((ushort)Constants.MessageType.READ_ALTIMETER_REQ, 0);
         }
 
         public GetAltimeterMessage(byte[] bytes)

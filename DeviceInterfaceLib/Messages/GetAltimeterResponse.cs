@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public GetAltimeterResponse()
             : this(null)
         {
-            Initialize(4624, 12);
+            Initialize((ushort)Constants.MessageType.READ_ALTIMETER_RSP, 12);
         }
 
         public GetAltimeterResponse(byte[] bytes) : base(bytes)

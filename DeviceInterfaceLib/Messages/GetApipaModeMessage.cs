@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetApipaModeMessage()
                 : this(null)
         {
-            Initialize(537, 0);
+            Initialize((ushort)Constants.MessageType.GET_APIPA_MODE_REQ, 0);
         }
 
         public GetApipaModeMessage(byte[] bytes)

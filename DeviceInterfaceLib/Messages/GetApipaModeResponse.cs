@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetApipaModeResponse()
                 : this(null)
         {
-            Initialize(4633, 1);
+            Initialize((ushort)Constants.MessageType.GET_APIPA_MODE_RSP, 1);
         }
 
         public GetApipaModeResponse(byte[] bytes)

@@ -4,7 +4,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetBatteryInfoMessage()
         {
-            Initialize(569, 0);
+            Initialize((ushort)Constants.MessageType.GET_BATTERY_INFO_REQ, 0);
         }
 
         public GetBatteryInfoMessage(byte[] bytes)

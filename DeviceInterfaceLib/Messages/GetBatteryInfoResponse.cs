@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
 
         public GetBatteryInfoResponse()
         {
-            Initialize(4665, 148);
+            Initialize((ushort)Constants.MessageType.GET_BATTERY_INFO_RSP, 148);
         }
 
         public GetBatteryInfoResponse(byte[] bytes)

@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public GetBootModeMessage()
                 : this(null)
         {
-            Initialize(271, 0);
+            Initialize((ushort)Constants.MessageType.GET_BOOT_MODE_REQ, 0);
         }
 
         public GetBootModeMessage(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetBootModeResponse()
                 : this(null)
         {
-            Initialize(4367, 0);
+            Initialize((ushort)Constants.MessageType.GET_BOOT_MODE_RSP, 0);
         }
 
         public GetBootModeResponse(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetClubModeMessage()         
             : this(null)
         {
-            Initialize(272, 0);
+            Initialize((ushort)Constants.MessageType.GET_CLUB_MODE_REQ, 0);
         }
 
         public GetClubModeMessage(byte[] bytes)

@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
         public GetClubModeResponse()
                 : this(null)
         {
-            Initialize(4368, 1);
+            Initialize((ushort)Constants.MessageType.GET_CLUB_MODE_RSP, 1);
         }
 
         public GetClubModeResponse(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetCommunicationConfigMessage()
                 : this(null)
         {
-            Initialize(590, 1);
+            Initialize((ushort)Constants.MessageType.GET_COMMUNICATION_CONFIG_REQ, 1);
         }
 
         public GetCommunicationConfigMessage(byte[] bytes)

@@ -16,7 +16,7 @@ namespace DeviceInterfaceLib.Messages
         public GetCommunicationConfigResponse()
                 : this(null)
         {
-            Initialize(4686, 0);
+            Initialize((ushort)Constants.MessageType.GET_COMMUNICATION_CONFIG_RSP, 0);
         }
 
         public GetCommunicationConfigResponse(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetDeviceInfoMessage()
                 : this(null)
         {
-            Initialize(514, 0);
+            Initialize((ushort)Constants.MessageType.GET_DEVICE_INFO_REQ, 0);
         }
 
         public GetDeviceInfoMessage(byte[] bytes)

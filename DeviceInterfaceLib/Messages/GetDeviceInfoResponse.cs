@@ -11,7 +11,7 @@ namespace DeviceInterfaceLib.Messages
         public GetDeviceInfoResponse()
                 : this(null)
         {
-            Initialize(4610, 49);
+            Initialize((ushort)Constants.MessageType.GET_DEVICE_INFO_RSP, 49);
         }
 
         public GetDeviceInfoResponse(byte[] bytes)
@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
 
         public void SetDevice(DeviceInfo dev)
         {
-            Initialize(4610, 49);
+            Initialize((ushort)Constants.MessageType.GET_DEVICE_INFO_RSP, 49);
 
             System.Buffer.BlockCopy(System.Text.Encoding.ASCII.GetBytes(dev.Name), 0, data_, PAYLOAD_OFFSET + 0, Math.Min(dev.Name.Length, 20));
             System.Buffer.BlockCopy(System.Text.Encoding.ASCII.GetBytes(dev.Serial), 0, data_, PAYLOAD_OFFSET + 20, Math.Min(dev.Serial.Length, 8));

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetDhcpMonitorMessage()
                 : this(null)
         {
-            Initialize(539, 0);
+            Initialize((ushort)Constants.MessageType.GET_DHCP_MONITOR_MODE_REQ, 0);
         }
 
         public GetDhcpMonitorMessage(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetDhcpMonitorResponse()
                 : this(null)
         {
-            Initialize(4635, 0);
+            Initialize((ushort)Constants.MessageType.GET_DHCP_MONITOR_MODE_RSP, 0);
         }
 
         public GetDhcpMonitorResponse(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetErrorCodesMessage()
                 : this(null)
         {
-            Initialize(549, 0);
+            Initialize((ushort)Constants.MessageType.GET_ERROR_CODES_REQ, 0);
         }
 
         public GetErrorCodesMessage(byte[] bytes)

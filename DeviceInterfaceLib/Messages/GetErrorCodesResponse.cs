@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public GetErrorCodesResponse()
                 : this(null)
         {
-            Initialize(4645, 0);
+            Initialize((ushort)Constants.MessageType.GET_ERROR_CODES_RSP, 0);
         }
 
         public GetErrorCodesResponse(byte[] bytes)

@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public GetHandednessMessage()
                 : this(null)
         {
-            Initialize(261, 0);
+            Initialize((ushort)Constants.MessageType.GET_HANDEDNESS_REQ, 0);
         }
 
         public GetHandednessMessage(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetHandednessResponse()
                 : this(null)
         {
-            Initialize(4357, 1);
+            Initialize((ushort)Constants.MessageType.GET_HANDEDNESS_RSP, 1);
         }
 
         public GetHandednessResponse(byte[] bytes)

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
         public GetKeyboardModeMessage()
                 : this(null)
         {
-            Initialize(541, 0);
+            Initialize((ushort)Constants.MessageType.GET_KEYBOARD_MODE_REQ, 0);
         }
 
         public GetKeyboardModeMessage(byte[] bytes)

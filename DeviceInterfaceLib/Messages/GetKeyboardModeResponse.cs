@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     {
         private KeyboardModeData keyboardData = new KeyboardModeData();
         public GetKeyboardModeResponse() : this(null) {
-            Initialize(4637, 2);
+            Initialize((ushort)MessageType.GET_KEYBOARD_MODE_RSP, 2);
         }
 
         public GetKeyboardModeResponse(byte[] bytes) : base(bytes)

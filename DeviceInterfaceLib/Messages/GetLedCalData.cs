@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     class GetLedCalDataMessage : Message
     {
         public GetLedCalDataMessage() : base() {
-            Initialize(280, 0);
+            Initialize((ushort)MessageType.GET_LED_CAL_DATA_REQ, 0);
         }
 
         public GetLedCalDataMessage(byte[] bytes) : base(bytes) {  }
@@ -39,7 +39,7 @@ namespace DeviceInterfaceLib.Messages
         private const UInt32 HawkDataSize = 25 + 4 * 126;
         private const UInt32 QuadDataSize = 25 + 4 * 4;
         public GetLedCalDataResponse() : this(null) {
-            Initialize(4376, 0);
+            Initialize((ushort)MessageType.GET_LED_CAL_DATA_RSP, 0);
         }
 
         public GetLedCalDataResponse(byte[] bytes) : base(bytes) { }

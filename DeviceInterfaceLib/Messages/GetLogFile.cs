@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetLogFileMessage(byte file_to_get) : this(null)
         {
-            Initialize(556, 1);
+            Initialize((ushort)MessageType.GET_LOG_FILE_REQ, 1);
             data_[6] = file_to_get;
         }
 
@@ -34,7 +34,7 @@ namespace DeviceInterfaceLib.Messages
 
         public Boolean IsLogReceived { get; private set; }
         public GetLogFileResponse() : this(null) {
-            Initialize(4652, 0);
+            Initialize((ushort)MessageType.GET_LOG_FILE_RSP, 0);
         }
 
         public GetLogFileResponse(byte[] data) : base(data) { }

@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     class GetLogModeMessage : Message
     {
         public GetLogModeMessage() : this(null) {
-            Initialize(548, 0);
+            Initialize((ushort)MessageType.GET_EVENT_LOG_MODE_REQ, 0);
         }
 
         public GetLogModeMessage(byte[] bytes) : base(bytes) { }
@@ -32,7 +32,7 @@ namespace DeviceInterfaceLib.Messages
         LogMode m_log_mode;
 
         public GetLogModeResponse() : this(null) {
-            Initialize(4644, 1);
+            Initialize((ushort)MessageType.GET_EVENT_LOG_MODE_RSP, 1);
         }
 
         public GetLogModeResponse(byte[] bytes) : base(bytes) { }

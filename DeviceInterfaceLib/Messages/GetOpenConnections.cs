@@ -10,7 +10,7 @@ namespace DeviceInterfaceLib.Messages
 
         public GetOpenConnectionsMessage() : this(null)
         {
-            Initialize(562, 0);
+            Initialize((ushort)MessageType.GET_OPEN_CONNECTIONS_REQ, 0);
         }
 
         public GetOpenConnectionsMessage(byte[] bytes) : base(bytes) { }
@@ -53,7 +53,7 @@ namespace DeviceInterfaceLib.Messages
 
         public GetOpenConnectionsResponse() : this(null)
         {
-            Initialize(4658, 0);
+            Initialize((ushort)MessageType.GET_OPEN_CONNECTIONS_RSP, 0);
         }
 
         public GetOpenConnectionsResponse(byte[] bytes) : base(bytes) { }

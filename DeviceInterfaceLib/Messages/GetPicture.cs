@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetPictureMessage(CameraID sensor_idx) : this(null)
         {
-            Initialize(558, 4);
+            Initialize((ushort)MessageType.GET_PICTURE_REQ, 4);
 
             // Add camera index in TIVA order
             SetField((UInt32)sensor_idx, 6);
@@ -32,7 +32,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetPictureResponse() : this(null)
         {
-            Initialize(4654, 1);
+            Initialize((ushort)MessageType.GET_PICTURE_RSP, 1);
         }
 
         public GetPictureResponse(byte[] bytes) : base(bytes) { }

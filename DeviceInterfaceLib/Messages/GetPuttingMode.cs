@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
     class GetPuttingModeMessage : Message
     {
         public GetPuttingModeMessage() : this(null) {
-            Initialize(274, 0);
+            Initialize((ushort)MessageType.GET_PUTT_MODE_REQ, 0);
         }
 
         public GetPuttingModeMessage(byte[] bytes) : base(bytes) { }
@@ -15,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetPuttingModeResponse() : this(null)
         {
-            Initialize(4370, 1);
+            Initialize((ushort)MessageType.GET_PUTT_MODE_RSP, 1);
         }
 
         public GetPuttingModeResponse(byte[] bytes) : base(bytes) { }

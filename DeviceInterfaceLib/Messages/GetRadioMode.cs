@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     class GetRadioModeMessage : Message
     {
         public GetRadioModeMessage() : this(null) {
-            Initialize(535, 0);
+            Initialize((ushort)MessageType.GET_RADIO_MODE_REQ, 0);
         }
 
         public GetRadioModeMessage(byte[] bytes) : base(bytes) { }
@@ -16,7 +16,7 @@ namespace DeviceInterfaceLib.Messages
     class GetRadioModeResponse : Message
     {
         public GetRadioModeResponse() : this(null) {
-            Initialize(4631, 0);
+            Initialize((ushort)MessageType.GET_RADIO_MODE_RSP, 0);
         }
 
         public GetRadioModeResponse(byte[] bytes) : base(bytes) { }

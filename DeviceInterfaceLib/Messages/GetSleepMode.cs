@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     class GetSleepModeMessage : Message
     {
         public GetSleepModeMessage() : this(null) {
-            Initialize(282, 0);
+            Initialize((ushort)MessageType.GET_SLEEP_MODE_REQ, 0);
         }
 
         public GetSleepModeMessage(byte[] bytes) : base(bytes) { }
@@ -27,7 +27,7 @@ namespace DeviceInterfaceLib.Messages
     class GetSleepModeResponse : Message
     {
         public GetSleepModeResponse() : this(null) {
-            Initialize(4378, 0);
+            Initialize((ushort)MessageType.GET_SLEEP_MODE_RSP, 0);
         }
 
         public GetSleepModeResponse(byte[] bytes) : base(bytes) { }

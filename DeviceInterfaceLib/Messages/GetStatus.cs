@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     class GetStatusMessage : Message
     {
         public GetStatusMessage() : this(null) {
-            Initialize(546, 0);
+            Initialize((ushort)MessageType.GET_BALL_PLACEMENT_REQ, 0);
         }
         public GetStatusMessage(byte[] bytes) : base(bytes) { }
     }
@@ -16,7 +16,7 @@ namespace DeviceInterfaceLib.Messages
     class GetStatusResponse : Message
     {
         public GetStatusResponse() : this(null) {
-            Initialize(4642, 45);
+            Initialize((ushort)MessageType.GET_BALL_PLACEMENT_RSP, 45);
         }
 
         public GetStatusResponse(byte[] bytes) : base(bytes) { }

@@ -5,7 +5,7 @@ namespace DeviceInterfaceLib.Messages
     class GetTemperatureMessage : Message
     {
         public GetTemperatureMessage() : this(null) {
-            Initialize(555, 0);
+            Initialize((ushort)MessageType.GET_TEMPERATURE_REQ, 0);
         }
         public GetTemperatureMessage(byte[] bytes) : base(bytes) { }
     }
@@ -18,7 +18,7 @@ namespace DeviceInterfaceLib.Messages
         {
             m_temperature_C = int.MinValue;
 
-            Initialize(4651, 2);
+            Initialize((ushort)MessageType.GET_TEMPERATURE_RSP, 2);
         }
 
         public GetTemperatureResponse(byte[] rcvd_data) : base(rcvd_data)

@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     class GetTrackModeMessage : Message
     {
         public GetTrackModeMessage() : this(null) {
-            Initialize(285, 0);
+            Initialize((ushort)MessageType.GET_TRACK_MODE_REQ, 0);
         }
 
         public GetTrackModeMessage(byte[] bytes) : base(bytes) { }
@@ -17,7 +17,7 @@ namespace DeviceInterfaceLib.Messages
     class GetTrackModeResponse : Message
     {
         public GetTrackModeResponse() : this(null) {
-            Initialize(4381, 12);
+            Initialize((ushort)MessageType.GET_TRACK_MODE_RSP, 12);
         }
 
         public GetTrackModeResponse(byte[] bytes) : base(bytes) { }

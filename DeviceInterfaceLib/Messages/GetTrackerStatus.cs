@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public GetTrackerStatusMessage() : base(null)
         {
-            Initialize(286, 0);
+            Initialize((ushort)MessageType.GET_TRACKER_STATUS_REQ, 0);
         }
 
         public override void ValidateCompatibility(DeviceInfo dev) {
@@ -43,7 +43,7 @@ namespace DeviceInterfaceLib.Messages
                                     sizeof(Int32) + 
                                     BOOL_SIZES + BOOL_SIZES;
         public GetTrackerStatusResponse() : this(null) {
-            Initialize(4382, EXPECTED_SIZE);
+            Initialize((ushort)MessageType.GET_TRACKER_STATUS_RSP, EXPECTED_SIZE);
         }
 
         internal TrackerStatusData Results { get; } = new TrackerStatusData();

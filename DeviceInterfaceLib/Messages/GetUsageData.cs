@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
     class GetUsageDataMessage : Message
     {
         public GetUsageDataMessage() : this(null) {
-            Initialize(554, 0);
+            Initialize((ushort)MessageType.GET_USAGE_DATA_REQ, 0);
         }
 
         public GetUsageDataMessage(byte[] bytes) : base(bytes) { }
@@ -16,7 +16,7 @@ namespace DeviceInterfaceLib.Messages
     class GetUsageDataResponse : Message
     {
         public GetUsageDataResponse() : this(null) {
-            Initialize(4650, 0);
+            Initialize((ushort)MessageType.GET_USAGE_DATA_RSP, 0);
         }
 
         public GetUsageDataResponse(byte[] bytes) : base(bytes) { }

@@ -6,7 +6,7 @@ namespace DeviceInterfaceLib.Messages
     class GetVersionMessage : Message
     {
         public GetVersionMessage() : this(null) {
-            Initialize(515, 0);
+            Initialize((ushort)MessageType.GET_VERSION_REQ, 0);
         }
 
         public GetVersionMessage(byte[] bytes) : base(bytes) { }

@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public SetAutoShotSaveMessage(bool mode)
             : this(null)
         {
-            Initialize(50, 1);
+            Initialize((ushort)MessageType.SET_AUTO_SHOT_SAVE_MODE_EVENT, 1);
             data_[6] = mode ? (byte)1 : (byte)0;
         }
         public SetAutoShotSaveMessage(byte[] bytes)

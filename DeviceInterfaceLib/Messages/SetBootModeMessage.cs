@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public SetBootModeMessage(byte bootMode)
             : this(null)
         {
-            Initialize(270, 1);
+            Initialize((ushort)MessageType.SET_BOOT_MODE_REQ, 1);
             data_[6] = (byte)bootMode;
         }
         public SetBootModeMessage(byte[] bytes) : base(bytes)
@@ -33,7 +33,7 @@ namespace DeviceInterfaceLib.Messages
         public SetBootModeResponse()
             : this(null)
         {
-            Initialize(4366, 1);
+            Initialize((ushort)MessageType.SET_BOOT_MODE_RSP, 1);
         }
         public SetBootModeResponse(byte[] bytes) : base(bytes)
         {

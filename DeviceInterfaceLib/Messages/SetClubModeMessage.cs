@@ -7,7 +7,7 @@ namespace DeviceInterfaceLib.Messages
         public SetClubModeMessage()
             : this(null)
         {
-            Initialize(266, 4);
+            Initialize((ushort)Constants.MessageType.SET_CLUB_MODE_REQ, 4);
         }
         public SetClubModeMessage(byte[] bytes) : base(bytes)
         {
@@ -30,7 +30,7 @@ namespace DeviceInterfaceLib.Messages
         public SetClubModeResponse()
             : this(null)
         {
-            Initialize(4362, 4);
+            Initialize((ushort)Constants.MessageType.SET_CLUB_MODE_RSP, 4);
         }
         public SetClubModeResponse(byte[] bytes) : base(bytes)
         {

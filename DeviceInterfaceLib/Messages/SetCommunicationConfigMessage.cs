@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public SetCommunicationConfigMessage()
             : this(null)
         {
-            Initialize(564, 1 + 100);
+            Initialize((ushort)MessageType.SET_COMMUNICATION_CONFIG_REQ, 1 + 100);
         }
         public SetCommunicationConfigMessage(byte[] bytes) : base(bytes)
         {
@@ -63,7 +63,7 @@ namespace DeviceInterfaceLib.Messages
         public SetCommunicationConfigResponse()
             : this(null)
         {
-            Initialize(4660, 1);
+            Initialize((ushort)MessageType.SET_COMMUNICATION_CONFIG_RSP, 1);
         }
         public SetCommunicationConfigResponse(byte[] bytes) : base(bytes)
         {

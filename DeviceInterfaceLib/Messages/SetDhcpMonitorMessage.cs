@@ -9,7 +9,7 @@ namespace DeviceInterfaceLib.Messages
         public SetDhcpMonitorMessage(bool dhcpMonitor)
             : this(null)
         {
-            Initialize(538, 1);
+            Initialize((ushort)MessageType.SET_DHCP_MONITOR_MODE_REQ, 1);
             data_[6] = dhcpMonitor ? (byte)1 : (byte)0;
         }
         public SetDhcpMonitorMessage(byte[] bytes) : base(bytes)
@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
         public SetDhcpMonitorResponse()
             : this(null)
         {
-            Initialize(4634, 1);
+            Initialize((ushort)MessageType.SET_DHCP_MONITOR_MODE_RSP, 1);
         }
         public SetDhcpMonitorResponse(byte[] bytes) : base(bytes)
         {
