@@ -15,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
             Initialize((int)Constants.MessageType.GET_ACCELEROMETER_DATA_REQ, 1);
         }
         public GetAccelerometerMessage(byte[] bytes) : base(bytes) { }
-        public bool useOffset { get => _useOffset; set { _useOffset = value; data_[Len_Header] = Convert.ToByte(_useOffset); } }
+        public bool UseOffset { get => _useOffset; set { _useOffset = value; data_[Len_Header] = Convert.ToByte(_useOffset); } }
 
         public override void ValidateCompatibility(DeviceInfo dev)
         {

@@ -74,9 +74,9 @@ namespace DeviceInterfaceLib.Messages
 
         private string ParseCode(int offset)
         {
-            byte[] NameBytes = new byte[8];
-            System.Buffer.BlockCopy(data_, offset, NameBytes, 0, 8);
-            string str = System.Text.Encoding.UTF8.GetString(NameBytes);
+            byte[] codeBytes = new byte[8];
+            System.Buffer.BlockCopy(data_, offset, codeBytes, 0, 8);
+            string str = System.Text.Encoding.UTF8.GetString(codeBytes);
             int end = str.IndexOf('\0');
             if (end >= 0)
             {

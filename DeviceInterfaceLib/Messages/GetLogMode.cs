@@ -46,7 +46,7 @@ namespace DeviceInterfaceLib.Messages
             m_log_mode = (LogMode)ToByte(6);
         }
 
-        public String get_log_mode_str()
+        public String GetLogModeString()
         {
             SetLogMode();
             String log_mode_str = null;

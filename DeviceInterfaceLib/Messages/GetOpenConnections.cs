@@ -63,7 +63,7 @@ namespace DeviceInterfaceLib.Messages
 
             try {
                 var message_data_size = this.SizeFromHeader();
-                var msg_length = (int)(message_data_size / SIZE_OF_CONNS_STRUCT);
+                var port_count = (int)(message_data_size / SIZE_OF_CONNS_STRUCT);
                 var offset_to_data = 6;
 
                 if ((message_data_size < SIZE_OF_CONNS_STRUCT) ||
@@ -73,13 +73,13 @@ namespace DeviceInterfaceLib.Messages
                         String.Format("for {0}. Actual size was {1} bytes.", "GetOpenConnectionsResponse", message_data_size));
                 }
 
-                if (msg_length > MAX_PORTS_IN_RESPONSE)
+                if (port_count > MAX_PORTS_IN_RESPONSE)
                 {
                     throw new NotSupportedException("Too many ports for GetOpenConnectionsResponse: " +
-                        String.Format("Reported {0}, max is {1}.", msg_length, MAX_PORTS_IN_RESPONSE));
+                        String.Format("Reported {0}, max is {1}.", port_count, MAX_PORTS_IN_RESPONSE));
                 }
 
-                for (var index = 0; index < msg_length * SIZE_OF_CONNS_STRUCT; index += SIZE_OF_CONNS_STRUCT)
+                for (var index = 0; index < port_count * SIZE_OF_CONNS_STRUCT; index += SIZE_OF_CONNS_STRUCT)
                 {
                     var port = ToUInt16(offset_to_data + index, false);
                     var connections_avail = ToByte(offset_to_data + index + OFFSET_CONNS_AVAIL);

@@ -26,70 +26,70 @@ namespace DeviceInterfaceLib.Messages
         {
             get
             {
-                TrackingStatus array = new TrackingStatus();
-                array.CurrentTrackingMode = (TrackingMode)ToByte(6);
-                array.EnabledTrackingModes    = new List<TrackingMode>();
-                array.SupportedTrackingModes   = new List<TrackingMode>();
+                TrackingStatus status = new TrackingStatus();
+                status.CurrentTrackingMode = (TrackingMode)ToByte(6);
+                status.EnabledTrackingModes    = new List<TrackingMode>();
+                status.SupportedTrackingModes   = new List<TrackingMode>();
 
                 if (this.SizeFromHeader() > 7)
                 {
                     UInt32 supported_tracking_modes = ToUInt32(7);
                     UInt32 enabled_tracking_modes = this.SizeFromHeader() > 8 ? ToUInt32(11) : 0;
                     List<Int32> sizes = new List<Int32>();
-                    List<TrackingMode> bits = parseBitForTrackModes(this.SizeFromHeader() > 12 ? ToUInt32(15) : 0);
+                    List<TrackingMode> trial_modes = parseBitForTrackModes(this.SizeFromHeader() > 12 ? ToUInt32(15) : 0);
 
                     if ((supported_tracking_modes & 1) != 0){
-                        array.SupportedTrackingModes.Add((TrackingMode)0);
+                        status.SupportedTrackingModes.Add((TrackingMode)0);
                     }
                     if ((supported_tracking_modes & 2) != 0){
-                        array.SupportedTrackingModes.Add((TrackingMode)1);
+                        status.SupportedTrackingModes.Add((TrackingMode)1);
                     }
 
                     if ((supported_tracking_modes & 4) != 0){
-                        array.SupportedTrackingModes.Add((TrackingMode)2);
+                        status.SupportedTrackingModes.Add((TrackingMode)2);
                     }
 
                     if ((enabled_tracking_modes & 1) != 0){
-                        array.EnabledTrackingModes.Add((TrackingMode)0);
+                        status.EnabledTrackingModes.Add((TrackingMode)0);
                     }
 
                     if ((enabled_tracking_modes & 2) != 0){
-                        array.EnabledTrackingModes.Add((TrackingMode)1);
+                        status.EnabledTrackingModes.Add((TrackingMode)1);
                     }
 
                     if ((enabled_tracking_modes & 4) != 0){
-                        array.EnabledTrackingModes.Add((TrackingMode)2);
+                        status.EnabledTrackingModes.Add((TrackingMode)2);
                     }
 
                     for (int i = 19; i + 1 < data_.Length; i += 2)
                         sizes.Add((Int32)ToUInt16(i));
 
-                    for (int i =0; i < bits.Count && i < sizes.Count; ++i)
+                    for (int i =0; i < trial_modes.Count && i < sizes.Count; ++i)
                     {
-                        array.TrialStatuses.Add(new TrialStatus(bits[i], sizes[i]));
+                        status.TrialStatuses.Add(new TrialStatus(trial_modes[i], sizes[i]));
                     }
                 }
-                return array;
+                return status;
 
             }
         }
 
         private List<TrackingMode> parseBitForTrackModes(UInt32 bit)
         {
-            List<TrackingMode> array = new List<TrackingMode>();
+            List<TrackingMode> modes = new List<TrackingMode>();
             if((bit & 1) != 0)
             {
-                array.Add((TrackingMode)0);
+                modes.Add((TrackingMode)0);
             }
             if ((bit & 2) != 0)
             {
-                array.Add((TrackingMode)1);
+                modes.Add((TrackingMode)1);
             }
             if ((bit & 4) != 0)
             {
-                array.Add((TrackingMode)2);
+                modes.Add((TrackingMode)2);
             }
-            return array;
+            return modes;
         }
     }
 }

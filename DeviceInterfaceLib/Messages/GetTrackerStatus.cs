@@ -22,14 +22,14 @@ namespace DeviceInterfaceLib.Messages
                 FirmwareVersion.AssertUnsupported(dev.Firmware, FirmwareVersion.latestHawk, "");
             }
             else if (dev.IsQuadDevice()) {
-                VersionData retained_min = new VersionData()
+                VersionData min_fw = new VersionData()
                 {
                     TivaMajorNumber = 2,
                     TivaMinorNumber = 2,
                     TivaReleaseNumber = 7,
                     TivaBuildNumber = 22
                 };
-                FirmwareVersion.AssertSupported(dev.Firmware, retained_min, "");
+                FirmwareVersion.AssertSupported(dev.Firmware, min_fw, "");
             }
         }
     }

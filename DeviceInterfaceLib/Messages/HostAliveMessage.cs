@@ -46,10 +46,10 @@ namespace DeviceInterfaceLib.Messages
                                     data_, 6 + 20, Math.Min(name.Length, 20));
         }
 
-        public void setTargetSerial(string name)
+        public void setTargetSerial(string serial)
         {
-            System.Buffer.BlockCopy(Encoding.ASCII.GetBytes(name), 0,
-                                    data_, 6 + 20 + 20, Math.Min(name.Length, 8));
+            System.Buffer.BlockCopy(Encoding.ASCII.GetBytes(serial), 0,
+                                    data_, 6 + 20 + 20, Math.Min(serial.Length, 8));
         }
 
         public void setGroup(byte group)

@@ -907,7 +907,7 @@ namespace DeviceInterfaceLib.Networking
         {
             accelerometer_.IsDataValid = false;
             GetAccelerometerMessage message = new GetAccelerometerMessage();
-            message.useOffset = useOffset;
+            message.UseOffset = useOffset;
             SendRequest(message);
             return accelerometer_;
         }
@@ -1434,7 +1434,7 @@ namespace DeviceInterfaceLib.Networking
                 GetLogModeResponse response = new GetLogModeResponse(msg.Data());
                 logMode_ = response.GetMode();
                 requestCompleted_ = true;
-                Logger.Debug("DEVICE: Get Log Mode Response " + response.get_log_mode_str());
+                Logger.Debug("DEVICE: Get Log Mode Response " + response.GetLogModeString());
             }
             else if (msg.Type() == new SetLogModeResponse().Type())
             {

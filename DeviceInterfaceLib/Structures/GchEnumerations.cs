@@ -34,7 +34,7 @@ namespace DeviceInterfaceLib.Structures
         Ping,               // 1
         LastShot,           // 2
         Version,            // 3
-        Alitimeter,         // 4
+        Altimeter,          // 4
         Info,               // 5
         Signature,          // 6
         Unlock,             // 7
