@@ -15,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
         const int Len_Hardware = 4;
         public AliveMessage() : this((byte[])null)
         {
-            Initialize((int)Constants.MessageType.GCQ_ALIVE_EVENT_MSG, (uint)83);
+            Initialize((int)Constants.MessageType.GCQ_ALIVE_EVENT_MSG, 83);
         }
         public AliveMessage(byte[] bytes) : base(bytes) { }
         #region Methods
@@ -32,8 +32,8 @@ namespace DeviceInterfaceLib.Messages
             data_[56] = (byte)ips.Count;
             for(int i=0;i<ips.Count;i++)
             {
-                data_[i * 2 + 57] = (byte)((int)ips[i] & 0x00FF);
-                data_[i*2 + 58] = (byte)(((int)ips[i] &0xFF00)>>8); 
+                data_[i * 2 + 57] = (byte)(ips[i] & 0x00FF);
+                data_[i*2 + 58] = (byte)((ips[i] &0xFF00)>>8); 
             }
         }
         public DeviceInfo GetDevice()

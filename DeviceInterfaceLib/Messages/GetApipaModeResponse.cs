@@ -15,7 +15,7 @@ namespace DeviceInterfaceLib.Messages
 
         public byte GetData()
         {
-            byte retVal = 0xf0; // No Response
+            byte retVal = Constants.MessageConstants.MODE_FAILED; // No Response
 
             if (this.data_?.Length >= 1 + 6)
             {

@@ -68,7 +68,7 @@ namespace DeviceInterfaceLib.Messages
                             m_log_file.log_file = new byte[returned_file_size];
 
                             if (m_log_file.log_file != null) {
-                                CopyLogFile(data_, index, (UInt32)returned_file_size);
+                                CopyLogFile(data_, index, returned_file_size);
 
                                 Logger.LogLine("DEVICE: " + m_log_file.file_name + " saved, file size = " + returned_file_size + "bytes");
                                 m_log_file.is_valid = true;

@@ -26,7 +26,7 @@ namespace DeviceInterfaceLib.Messages
             if (data_?.Length >= AP_MODE_INDEX + 1) {
                 return data_[AP_MODE_INDEX];}
                 else {
-                    return 240;
+                    return MessageConstants.MODE_FAILED;
                 }
             }
         }

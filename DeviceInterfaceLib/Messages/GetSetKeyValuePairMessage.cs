@@ -21,7 +21,7 @@ namespace DeviceInterfaceLib.Messages
         public GetSetKeyValuePairMessage(string json)
         {
             Initialize(MyType, (uint)(4 + json.Length));
-            SetField((Int32)json.Length, 6);
+            SetField(json.Length, 6);
             SetString(json, data_, 10, json.Length);
         }
 

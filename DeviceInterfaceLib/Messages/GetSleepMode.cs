@@ -37,7 +37,7 @@ namespace DeviceInterfaceLib.Messages
             if (data_?.Length >= SLEEP_MODE_INDEX + 1) { 
                 return data_[SLEEP_MODE_INDEX]; }
                 else {
-                    return 240;
+                    return MessageConstants.MODE_FAILED;
                 }
             }
         }

@@ -22,44 +22,36 @@ namespace DeviceInterfaceLib.Messages
         public GetStatusResponse(byte[] bytes) : base(bytes) { }
 
         public StatusData GetData() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.GetData();
+            return new StatusChangedMessage(data_).GetData();
         }
 
         public StatusData.BallStatus GetStatus() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.GetStatus();
+            return new StatusChangedMessage(data_).GetStatus();
         }
 
         public StatusData.ShotDirection Handedness() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.Handedness();
+            return new StatusChangedMessage(data_).Handedness();
         }
 
         public StatusData.ClubMode BallAndClubMode() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.BallAndClubMode();
+            return new StatusChangedMessage(data_).BallAndClubMode();
         }
 
         public Int32 NumberOfBalls() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.NumberOfBalls();
+            return new StatusChangedMessage(data_).NumberOfBalls();
         }
 
         public List<HitZoneData.PixelPoint> GetBallsInHittingZone() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.GetBallsInHittingZone();
+            return new StatusChangedMessage(data_).GetBallsInHittingZone();
         }
 
         public StatusData.PuttMode PuttingMode() {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.PuttingMode();
+            return new StatusChangedMessage(data_).PuttingMode();
         }
 
         public override String ToString()
         {
-            StatusChangedMessage s = new StatusChangedMessage(data_);
-            return s.GetData().ToString();
+            return new StatusChangedMessage(data_).GetData().ToString();
         }
     }
 }

@@ -39,30 +39,30 @@ namespace DeviceInterfaceLib.Messages
                     List<TrackingMode> trial_modes = parseBitForTrackModes(this.SizeFromHeader() > 12 ? ToUInt32(15) : 0);
 
                     if ((supported_tracking_modes & 1) != 0){
-                        status.SupportedTrackingModes.Add((TrackingMode)0);
+                        status.SupportedTrackingModes.Add(TrackingMode.Golf);
                     }
                     if ((supported_tracking_modes & 2) != 0){
-                        status.SupportedTrackingModes.Add((TrackingMode)1);
+                        status.SupportedTrackingModes.Add(TrackingMode.Soccer);
                     }
 
                     if ((supported_tracking_modes & 4) != 0){
-                        status.SupportedTrackingModes.Add((TrackingMode)2);
+                        status.SupportedTrackingModes.Add(TrackingMode.BiDirectionalSoccer);
                     }
 
                     if ((enabled_tracking_modes & 1) != 0){
-                        status.EnabledTrackingModes.Add((TrackingMode)0);
+                        status.EnabledTrackingModes.Add(TrackingMode.Golf);
                     }
 
                     if ((enabled_tracking_modes & 2) != 0){
-                        status.EnabledTrackingModes.Add((TrackingMode)1);
+                        status.EnabledTrackingModes.Add(TrackingMode.Soccer);
                     }
 
                     if ((enabled_tracking_modes & 4) != 0){
-                        status.EnabledTrackingModes.Add((TrackingMode)2);
+                        status.EnabledTrackingModes.Add(TrackingMode.BiDirectionalSoccer);
                     }
 
                     for (int i = 19; i + 1 < data_.Length; i += 2)
-                        sizes.Add((Int32)ToUInt16(i));
+                        sizes.Add(ToUInt16(i));
 
                     for (int i =0; i < trial_modes.Count && i < sizes.Count; ++i)
                     {
@@ -79,15 +79,15 @@ namespace DeviceInterfaceLib.Messages
             List<TrackingMode> modes = new List<TrackingMode>();
             if((bit & 1) != 0)
             {
-                modes.Add((TrackingMode)0);
+                modes.Add(TrackingMode.Golf);
             }
             if ((bit & 2) != 0)
             {
-                modes.Add((TrackingMode)1);
+                modes.Add(TrackingMode.Soccer);
             }
             if ((bit & 4) != 0)
             {
-                modes.Add((TrackingMode)2);
+                modes.Add(TrackingMode.BiDirectionalSoccer);
             }
             return modes;
         }

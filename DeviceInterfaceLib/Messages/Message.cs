@@ -70,14 +70,13 @@ namespace DeviceInterfaceLib.Messages
 
         public void Initialize(ushort type, uint sz)
         {
-            uint num_bytes = sz;
             data_ = new byte[sz + HeaderSize];
             data_[HeaderTypeOffset + 0] = (byte)((type >> 0) & 0xFF);
             data_[HeaderTypeOffset + 1] = (byte)((type >> 8) & 0xFF);
-            data_[HeaderSizeOffset + 0] = (byte)((num_bytes >> 0) & 0xFF);
-            data_[HeaderSizeOffset + 1] = (byte)((num_bytes >> 8) & 0xFF);
-            data_[HeaderSizeOffset + 2] = (byte)((num_bytes >> 16) & 0xFF);
-            data_[HeaderSizeOffset + 3] = (byte)((num_bytes >> 24) & 0xFF);
+            data_[HeaderSizeOffset + 0] = (byte)((sz >> 0) & 0xFF);
+            data_[HeaderSizeOffset + 1] = (byte)((sz >> 8) & 0xFF);
+            data_[HeaderSizeOffset + 2] = (byte)((sz >> 16) & 0xFF);
+            data_[HeaderSizeOffset + 3] = (byte)((sz >> 24) & 0xFF);
         }
 
         public float ToFloat(int offset, bool swapBytes = false)
@@ -86,7 +85,7 @@ namespace DeviceInterfaceLib.Messages
             Buffer.BlockCopy(data_, offset, result, 0, 4);
             if (swapBytes)
                 Array.Reverse(result);
-            return (float)BitConverter.ToSingle(result, 0);
+            return BitConverter.ToSingle(result, 0);
         }
 
         public int ToInt32(int offset, bool swapBytes = false)
@@ -95,7 +94,7 @@ namespace DeviceInterfaceLib.Messages
             Buffer.BlockCopy(data_, offset, result, 0, 4);
             if (swapBytes)
                 Array.Reverse(result);
-            return (int)BitConverter.ToInt32(result, 0);
+            return BitConverter.ToInt32(result, 0);
         }
 
         public byte ToByte(int offset)
@@ -135,7 +134,7 @@ namespace DeviceInterfaceLib.Messages
                 Array.Reverse(result);
             }
             
-            return (short)BitConverter.ToInt16(result, 0);
+            return BitConverter.ToInt16(result, 0);
         }
 
 

@@ -10,7 +10,7 @@ namespace DeviceInterfaceLib.Messages
         {
             Initialize((ushort)MessageType.SAVE_LAST_SHOT_REQ, sizeof(byte));
 
-            if (shot_type == 1)
+            if (shot_type == MessageConstants.SHOT_TYPE_CLUB)
                 data_[6] = 1;
             else
                 data_[6] = 0;

@@ -8,7 +8,7 @@ namespace DeviceInterfaceLib.Messages
     {
         public SaveShotDataMessage(byte shot_type) : this(null)
         {
-            if (shot_type == 0)
+            if (shot_type == MessageConstants.SHOT_TYPE_BALL)
                 Initialize((ushort)MessageType.BALL_SHOT_EVENT_MSG, MAX_SAVED_SHOT_SIZE);
             else
                 Initialize((ushort)MessageType.CLUB_SHOT_EVENT_MSG, MAX_SAVED_SHOT_SIZE);

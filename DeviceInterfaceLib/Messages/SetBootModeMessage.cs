@@ -10,7 +10,7 @@ namespace DeviceInterfaceLib.Messages
             : this(null)
         {
             Initialize((ushort)MessageType.SET_BOOT_MODE_REQ, 1);
-            data_[6] = (byte)bootMode;
+            data_[6] = bootMode;
         }
         public SetBootModeMessage(byte[] bytes) : base(bytes)
         {
