@@ -39,24 +39,24 @@ namespace DeviceInterfaceLib.Messages
         public DeviceInfo GetDevice()
         {
             DeviceInfo dev = new DeviceInfo();
-            byte[] name = new byte[20];
-            Buffer.BlockCopy(data_, 6, name, 0, 20);
+            byte[] name = new byte[Len_Name];
+            Buffer.BlockCopy(data_, 6, name, 0, Len_Name);
             dev.Name = Encoding.UTF8.GetString(name).Replace("\0", String.Empty);
 
-            byte[] serial = new byte[8];
-            Buffer.BlockCopy(data_, 26, serial, 0, 8);
+            byte[] serial = new byte[Len_Serial];
+            Buffer.BlockCopy(data_, 26, serial, 0, Len_Serial);
             dev.Serial = Encoding.UTF8.GetString(serial).Replace("\0", String.Empty);
 
-            byte[] model = new byte[8];
-            Buffer.BlockCopy(data_, 34, model, 0, 8);
+            byte[] model = new byte[Len_Model];
+            Buffer.BlockCopy(data_, 34, model, 0, Len_Model);
             dev.Model = Encoding.UTF8.GetString(model).Replace("\0", String.Empty);
 
-            byte[] date = new byte[9];
-            Buffer.BlockCopy(data_, 42, date, 0, 9);
+            byte[] date = new byte[Len_Date];
+            Buffer.BlockCopy(data_, 42, date, 0, Len_Date);
             dev.Date = Encoding.UTF8.GetString(date).Replace("\0", String.Empty);
 
-            byte[] hardware = new byte[4];
-            Buffer.BlockCopy(data_, 51, hardware, 0, 4);
+            byte[] hardware = new byte[Len_Hardware];
+            Buffer.BlockCopy(data_, 51, hardware, 0, Len_Hardware);
             dev.Hardware = Encoding.UTF8.GetString(hardware).Replace("\0", String.Empty);
 
             byte conType = data_[55];
