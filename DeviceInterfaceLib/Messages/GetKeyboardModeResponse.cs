@@ -12,8 +12,7 @@ namespace DeviceInterfaceLib.Messages
 
         public GetKeyboardModeResponse(byte[] bytes) : base(bytes)
         {
-            var length = data_?.Length;
-            if (length >= 8)
+            if (data_?.Length >= 8)
             {
                 keyboardData.IsDataValid = true;
                 if (data_[6] == 0)

@@ -11,8 +11,8 @@ namespace DeviceInterfaceLib.Structures
 
 		public override string ToString()
 		{
-			string Status = status == 1 ? "OK" : "ERROR";
-			return $"Battery Status: {Status}\n";
+			string statusText = status == 1 ? "OK" : "ERROR";
+			return $"Battery Status: {statusText}\n";
 		}
 	}
 }
